@@ -10,3 +10,4 @@ using System.Windows;
 //      Revisione
 [assembly: AssemblyVersion("2024.2.1.0")]
 [assembly: AssemblyFileVersion("2024.2.1.0")]
+[assembly: InternalsVisibleTo("Tests")]

@@ -17,6 +17,9 @@ namespace VectorDraw.Geometry
 
         public override bool Equals(object obj) => obj is gPoint p && p.x == x && p.y == y && p.z == z;
         public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() * 31) ^ (z.GetHashCode() * 17);
+        // Points compare by coordinates (the program tests a polyline's first and last vertex with ==).
+        public static bool operator ==(gPoint a, gPoint b) => ReferenceEquals(a, null) ? ReferenceEquals(b, null) : a.Equals(b);
+        public static bool operator !=(gPoint a, gPoint b) => !(a == b);
     }
 
     public class Vector : gPoint

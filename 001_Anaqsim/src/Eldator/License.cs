@@ -2,7 +2,7 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Security.Policy;
 
-namespace Eldator
+namespace Anaqsim
 {
     public partial class License
     {

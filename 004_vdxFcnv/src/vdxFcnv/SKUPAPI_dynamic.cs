@@ -993,7 +993,8 @@ namespace vdxFcnv
                     return IntPtr.Zero;
 
                 string matname = string.Format("Material_{0}", penstyle.Id.ToString());
-                if (SUMaterialSetName(material, Encoding.UTF8.GetBytes(matname)) != SUResult.SU_ERROR_NONE)
+                // The library reads the name up to a NUL: the bytes must carry one.
+                if (SUMaterialSetName(material, Encoding.UTF8.GetBytes(matname + "\0")) != SUResult.SU_ERROR_NONE)
                 {
                     SUMaterialRelease(ref material);
                     return material;
