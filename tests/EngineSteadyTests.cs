@@ -39,6 +39,21 @@ public class EngineSteadyTests
         }
     }
 
+    [Theory]
+    [InlineData(0, 10)]
+    [InlineData(90, 2.5)]
+    public void AnisotropyTurnsWithTheK1Direction(double angle, double qx)
+    {
+        DataSet ds = Strip(10, 5);
+        DataRow d = ds.Tables["dtConfinedUnconfinedDomains"].Rows[0];
+        d["K1_horizontal"] = "20";
+        d["K2_horizontal"] = "=K1*0.25";
+        d["Angle_K1_to_x_axis"] = angle.ToString();
+        Spot sp = ds.Solve().At(50, 37);
+        Assert.Equal(7.5, sp.Head, 0.01);
+        Assert.Equal(qx, sp.QxQy.Real, qx / 100);
+    }
+
     [Fact]
     public void UnconfinedDomainInvertsThePotential()
     {

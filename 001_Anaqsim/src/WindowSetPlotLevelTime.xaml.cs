@@ -20,12 +20,12 @@ namespace Anaqsim
 
             // The combo items are boxed ints, so selecting with an int matches them and the
             // unboxing cast on OK holds.
-            for (int i = 1; i <= Model.It.maximumlevel; i++)
+            for (int i = 1; i <= Model.It.MaximumLevel; i++)
             {
                 comboBoxPlotLevel.Items.Add(i);
             }
 
-            if (currentPlotLevel <= Model.It.maximumlevel && currentPlotLevel >= 1) comboBoxPlotLevel.SelectedItem = currentPlotLevel;
+            if (currentPlotLevel <= Model.It.MaximumLevel && currentPlotLevel >= 1) comboBoxPlotLevel.SelectedItem = currentPlotLevel;
             else comboBoxPlotLevel.SelectedItem = 1;
 
             if (Model.It.Steady)
