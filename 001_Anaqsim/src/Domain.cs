@@ -23,12 +23,14 @@ namespace Anaqsim
         /// <summary>The uniform area sink of unknown strength that carries leakage and storage; null when the domain has another.</summary>
         internal AreaElement Uniform;
         internal AreaElement Constant;
+        /// <summary>Basis functions |z - p|^3/9 of a spatially variable area sink; Uniform is then its constant part.</summary>
+        internal List<AreaElement> Basis = new List<AreaElement>();
         /// <summary>The domain's own pieces along its outline.</summary>
         internal List<LineElement> Perimeter = new List<LineElement>();
         internal Complex Center;
         Complex rotation = 1;
         double scaleX = 1, scaleY = 1;
-        /// <summary>Points where a uniform area sink's leakage and storage are averaged.</summary>
+        /// <summary>Points where the area sink's leakage and storage are balanced: averaged for a uniform one, at each basis point of a variable one.</summary>
         internal List<VerticalPoint> Samples = new List<VerticalPoint>();
 
         /// <summary>Discharge potential for a head.</summary>
@@ -67,7 +69,7 @@ namespace Anaqsim
             return new Complex(scaleX * w.Real, -scaleY * w.Imaginary) / rotation;
         }
 
-        public bool HasBCAsUniUnk => Uniform != null;
+        public bool HasBCAsUniUnk => Uniform != null && Basis.Count == 0;
         public virtual bool IsConfinedInterface => false;
         public virtual bool IsUnconfinedInterface => false;
 
@@ -164,7 +166,7 @@ namespace Anaqsim
             return n % 2 == 1;
         }
 
-        static bool InLoop(Complex[] loop, Complex p)
+        internal static bool InLoop(Complex[] loop, Complex p)
         {
             bool inside = false;
             for (int i = 0, j = loop.Length - 1; i < loop.Length; j = i++)

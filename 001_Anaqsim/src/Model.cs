@@ -30,6 +30,10 @@ namespace Anaqsim
         public List<BCSingleWellHspec> BCSWellH = new List<BCSingleWellHspec>();
         public List<BCMultiWellQspec> BCMWellQ = new List<BCMultiWellQspec>();
         public List<BCASUniGiven> BCASUgiv = new List<BCASUniGiven>();
+        public List<SVASDomain> SvasDomain = new List<SVASDomain>();
+        public List<SVASPolygon> SvasPolygon = new List<SVASPolygon>();
+        public List<SVASSurface> SVASSurfaces = new List<SVASSurface>();
+        public string[] SurfaceList => SVASSurfaces.Select(s => s.Label).ToArray();
 
         public bool Steady = true;
         /// <summary>Time at the step boundaries: step k runs from Times[k] to Times[k + 1].</summary>
@@ -89,9 +93,26 @@ namespace Anaqsim
             return Conditions(sp.Domain, sp.C);
         }
 
+        /// <summary>The domain's top and bottom conditions at a point, with the values of the surfaces of a spatially variable area sink there.</summary>
         internal TopBotCondition[] Conditions(Domain d, Complex z)
         {
-            return new[] { d.TopCondition, d.BottomCondition };
+            SVASSurface top = null, bottom = null;
+            foreach (SVASDomain s in SvasDomain.Where(s => s.Domain == d))
+            {
+                top = s.Top ?? top;
+                bottom = s.Bottom ?? bottom;
+            }
+            foreach (SVASPolygon p in SvasPolygon.Where(p => p.Domain == d && Domain.InLoop(p.Polygon, z)))
+            {
+                top = p.Top ?? top;
+                bottom = p.Bottom ?? bottom;
+            }
+            return new[] { With(d.TopCondition, top), With(d.BottomCondition, bottom) };
+        }
+
+        static TopBotCondition With(TopBotCondition c, SVASSurface s)
+        {
+            return s == null ? c : new TopBotCondition(c.SpecFlux, c.Values, s);
         }
 
         public int PeriodFromTimeStep(int step)
@@ -145,21 +166,75 @@ namespace Anaqsim
             return Steady ? 0 : Times[step + 1] - Times[step];
         }
 
-        /// <summary>Reads an initial-heads file: a count, then level, x, y and head of each point.</summary>
-        internal static List<double[]> ReadHeads(string file)
+        /// <summary>
+        /// Points where the model needs initial heads (level, x, y): where area sinks balance
+        /// storage, and the well radii.
+        /// </summary>
+        internal List<double[]> HeadLocations()
+        {
+            var pts = Domains.SelectMany(d => d.Samples).Select(v => v.P).Concat(Domains.SelectMany(d => d.Elements).OfType<Well>().Select(w => w.AtRadius));
+            return pts.Select(p => new double[] { p.D.Level, p.Z.Real, p.Z.Imaginary }).ToList();
+        }
+
+        /// <summary>Writes points as a count, then level (int) and x, y and, for a heads file, the head (doubles) of each.</summary>
+        internal static void WriteHeads(string file, List<double[]> rows)
+        {
+            using (var w = new BinaryWriter(File.Create(file)))
+            {
+                w.Write(rows.Count);
+                foreach (double[] r in rows)
+                {
+                    w.Write((int)r[0]);
+                    for (int i = 1; i < r.Length; i++) w.Write(r[i]);
+                }
+            }
+        }
+
+        /// <summary>Reads a heads file (head true) or a head-locations file.</summary>
+        internal static List<double[]> ReadHeads(string file, bool head = true)
         {
             try
             {
                 using (var r = new BinaryReader(File.OpenRead(file)))
                 {
                     var list = new List<double[]>();
-                    for (int n = r.ReadInt32(); n > 0; n--) list.Add(new double[] { r.ReadInt32(), r.ReadDouble(), r.ReadDouble(), r.ReadDouble() });
+                    for (int n = r.ReadInt32(); n > 0; n--)
+                    {
+                        double[] row = new double[head ? 4 : 3];
+                        for (int i = 0; i < row.Length; i++) row[i] = i == 0 ? r.ReadInt32() : r.ReadDouble();
+                        list.Add(row);
+                    }
                     return list;
                 }
             }
             catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is ArgumentException)
             {
-                throw new InputException("dtGeneral: Starting_heads_file '" + file + "' can't be read: " + e.Message);
+                throw new InputException("Heads file '" + file + "' can't be read: " + e.Message);
+            }
+        }
+
+        /// <summary>
+        /// Reads head locations (.ihl) and writes the heads of the last solved step there as an
+        /// initial-heads file (.hds); locations outside every domain are left out. False when
+        /// nothing is solved or a file can't be read or written.
+        /// </summary>
+        public bool SaveInitialHeads(string ihlFile, string hdsFile)
+        {
+            if (MaxSolveTimeStep < 0) return false;
+            try
+            {
+                var rows = new List<double[]>();
+                foreach (double[] r in ReadHeads(ihlFile, false))
+                {
+                    int d = InsideDomain(r[1], r[2], (int)r[0]);
+                    if (d >= 0) rows.Add(new[] { r[0], r[1], r[2], new Probe(Domains[d], new Complex(r[1], r[2])).Head(MaxSolveTimeStep) });
+                }
+                WriteHeads(hdsFile, rows);
+                return true;
+            }
+            catch (Exception e) when (e is InputException || e is IOException || e is UnauthorizedAccessException)
+            {
+                return false;
             }
         }
 
@@ -215,19 +290,34 @@ namespace Anaqsim
         }
 
         /// <summary>
-        /// The domain's two equations: its outline strengths sum to zero (which fixes its
-        /// constant), and its uniform area sink equals the mean leakage and storage flux of its
-        /// sample points.
+        /// The domain's equations: its outline strengths sum to zero (which fixes its constant);
+        /// a uniform area sink equals the mean leakage and storage flux of its sample points; a
+        /// variable one, a0 + sum a_k |z - p_k|, equals them at each basis point, with the a_k
+        /// summing to zero.
         /// </summary>
         void DomainEquations(Domain d, Solver s)
         {
             s.Row();
             foreach (LineElement e in d.Perimeter) s.Strength(e, e.L * e.Stretch);
             if (d.Uniform == null) return;
-            s.Row();
-            s.Strength(d.Uniform, 1);
             double dt = StepLength(s.Step);
-            foreach (VerticalPoint v in d.Samples) v.Add(s, -1.0 / d.Samples.Count, dt, PreviousHead(v.P, s.Step));
+            if (d.Basis.Count == 0)
+            {
+                s.Row();
+                s.Strength(d.Uniform, 1);
+                foreach (VerticalPoint v in d.Samples) v.Add(s, -1.0 / d.Samples.Count, dt, PreviousHead(v.P, s.Step));
+                return;
+            }
+            foreach (VerticalPoint v in d.Samples)
+            {
+                s.Row();
+                Complex zeta = d.ToLocal(v.P.Z);
+                s.Strength(d.Uniform, 1);
+                foreach (AreaElement e in d.Basis) s.Strength(e, e.UnitExtraction(zeta));
+                v.Add(s, -1, dt, PreviousHead(v.P, s.Step));
+            }
+            s.Row();
+            foreach (AreaElement e in d.Basis) s.Strength(e, 1);
         }
 
         /// <summary>Non-Dupuit interface elevation for interface domains (see Domain.InterfaceElevationNonDupuit).</summary>

@@ -61,6 +61,7 @@ namespace Anaqsim
             }
             MakeBoundaryElements();
             ReadWells();
+            ReadSvas();
             ReadAreaSinks();
             Number();
         }
@@ -352,8 +353,97 @@ namespace Anaqsim
                 if (m.BCASUgiv.Any(g => g.Domain == d)) continue;
                 d.Uniform = new AreaElement(d, 0, 2, steps) { Unknown = -2 };
                 d.Elements.Add(d.Uniform);
-                d.Samples = SamplePoints(d).Select(z => new VerticalPoint(m, d, z)).ToList();
+                List<Complex> b = basis.TryGetValue(d, out var list) && list.Count > 0 ? list : null;
+                List<Complex> pts = b ?? SamplePoints(d);
+                foreach (Complex z in b ?? new List<Complex>())
+                {
+                    var e = new AreaElement(d, d.ToLocal(z), 3, steps) { Unknown = -2 };
+                    d.Elements.Add(e);
+                    d.Basis.Add(e);
+                }
+                d.Samples = pts.Select(z => new VerticalPoint(m, d, z)).ToList();
             }
+        }
+
+        readonly Dictionary<Domain, List<Complex>> basis = new Dictionary<Domain, List<Complex>>();
+
+        /// <summary>
+        /// Spatially variable area sinks: their surfaces, and basis points on a grid of the given
+        /// spacing over a domain or inside a polygon, and on rings around listed wells (radius
+        /// spacing, 2 spacing, ... up to the given radius, points about a spacing apart).
+        /// </summary>
+        void ReadSvas()
+        {
+            foreach (InputRow r in Rows("dtSVASSurfaces"))
+            {
+                var pts = r.Rows("Surface_data_points", 3);
+                if (pts.Any(p => p.Length < 3)) throw r.Error("Surface_data_points needs x, y, value on each row");
+                m.SVASSurfaces.Add(new SVASSurface { Label = r.Label, Points = pts });
+            }
+            foreach (InputRow r in Rows("dtAreaVarDom"))
+            {
+                Domain d = DomainNamed(r, r.Text("Domain"));
+                m.SvasDomain.Add(new SVASDomain { Label = r.Label, Domain = d, Top = Surface(r, "Top_surface"), Bottom = Surface(r, "Bottom_surface") });
+                AddBasis(r, d, GridPoints(r, d.Loops.SelectMany(l => l), z => true));
+            }
+            foreach (InputRow r in Rows("dtAreaVarPoly"))
+            {
+                Domain d = DomainNamed(r, r.Text("Domain"));
+                var p = new SVASPolygon { Label = r.Label, Domain = d, Polygon = r.Coordinates(), Top = Surface(r, "Top_surface"), Bottom = Surface(r, "Bottom_surface") };
+                m.SvasPolygon.Add(p);
+                AddBasis(r, d, GridPoints(r, p.Polygon, z => Domain.InLoop(p.Polygon, z)));
+            }
+            foreach (InputRow r in Rows("dtWellBasisPoints"))
+            {
+                double spacing = r.Real("Spacing"), radius = r.Real("Radius");
+                if (spacing <= 0 || radius < spacing) throw r.Error("Spacing must be positive and Radius at least Spacing");
+                foreach (string label in r.Text("Well_Labels").Split(Constant.Comma, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    var wells = m.BCSWellQ.Where(w => w.Label == label.Trim()).Select(w => w.Well).Concat(m.BCSWellH.Where(w => w.Label == label.Trim()).Select(w => w.Well))
+                        .Concat(m.BCMWellQ.Where(w => w.Label == label.Trim()).SelectMany(w => w.Well)).ToList();
+                    if (wells.Count == 0) throw r.Error("unknown well '" + label.Trim() + "'");
+                    foreach (Well w in wells)
+                    {
+                        var ring = new List<Complex>();
+                        for (double rr = spacing; rr <= radius * (1 + 1e-9); rr += spacing)
+                        {
+                            int n = Math.Max(4, (int)Math.Round(2 * Math.PI * rr / spacing));
+                            for (int k = 0; k < n; k++) ring.Add(w.Spwell.C + Complex.FromPolarCoordinates(rr, 2 * Math.PI * k / n));
+                        }
+                        AddBasis(r, w.Domain, ring);
+                    }
+                }
+            }
+        }
+
+        SVASSurface Surface(InputRow r, string column)
+        {
+            string name = r.Text(column);
+            return name == "" ? null : m.SVASSurfaces.FirstOrDefault(s => s.Label == name) ?? throw r.Error("unknown surface '" + name + "'");
+        }
+
+        static List<Complex> GridPoints(InputRow r, IEnumerable<Complex> extent, Func<Complex, bool> inside)
+        {
+            double s = r.Real("Spacing");
+            if (s <= 0) throw r.Error("Spacing must be positive");
+            var all = extent.ToList();
+            double x0 = all.Min(z => z.Real), x1 = all.Max(z => z.Real), y0 = all.Min(z => z.Imaginary), y1 = all.Max(z => z.Imaginary);
+            var pts = new List<Complex>();
+            for (double x = x0 + s / 2; x < x1; x += s)
+            {
+                for (double y = y0 + s / 2; y < y1; y += s)
+                {
+                    if (inside(new Complex(x, y))) pts.Add(new Complex(x, y));
+                }
+            }
+            return pts;
+        }
+
+        void AddBasis(InputRow r, Domain d, List<Complex> pts)
+        {
+            if (!basis.ContainsKey(d)) basis[d] = new List<Complex>();
+            basis[d].AddRange(pts.Where(d.InOutline));
+            if (basis[d].Count > 3000) throw r.Error("gives domain '" + d.Label + "' " + basis[d].Count + " basis points; at most 3000 (a larger spacing is needed)");
         }
 
         /// <summary>Up to 16 points inside the domain on a 4 by 4 grid over its extent, where a uniform area sink is balanced.</summary>

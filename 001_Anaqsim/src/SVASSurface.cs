@@ -9,7 +9,7 @@ namespace Anaqsim
     /// </summary>
     public class SVASSurface
     {
-        internal string Label;
+        public string Label;
         internal List<double[]> Points;
 
         internal double Value(Complex z)

@@ -235,7 +235,7 @@ namespace Anaqsim {
                         double Time = Convert.ToDouble(textbox.Text, CultureInfo.InvariantCulture);
 						// In a steady model only the parse is checked. In a transient model the
 						// upper limit is the entry at index NTimeStepsTotal of the times array.
-						if(!Model.It.Steady && (Time < 0.0 || Time > Model.It.times[Model.It.NTimeStepsTotal])) {
+						if(!Model.It.Steady && (Time < 0.0 || Time > Model.It.Times[Model.It.NTimeStepsTotal])) {
 							throw new SystemException();
 						}
 						break;
