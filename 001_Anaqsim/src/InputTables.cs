@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 
 namespace Anaqsim
 {
@@ -39,7 +40,7 @@ namespace Anaqsim
             new[] { "dtAreaVarPoly", "Label", "Domain", "Spacing", "Top_surface", "Bottom_surface", "Coordinates" },
             new[] { "dtWellBasisPoints", "Label", "Well_Labels", "Radius", "Spacing" },
             new[] { "dtSVASSurfaces", "Label", "Surface_data_points" },
-            new[] { "dtWhatToPlot", "Window", "Elements", "Basemap", "Basemap_File", "Contours:b", "Vectors:b", "Pathlines:b", "Area_pathline_polygons:b", "SVAS_polygons:b", "Calibration:b", "Analysis_inputs:b", "Convergence:b" },
+            new[] { "dtWhatToPlot", "Window", "Elements", "Basemap", "Basemap_File", "Contours:b", "Vectors:b", "Pathlines:b", "Area_pathline_polygons:b", "SVAS_polygons:b", "Calibration:b", "Analysis_inputs:b", "Convergence:b", "Snap_grid_spacing" },
             new[] { "dtContours", "Surface", "Grid_points:i", "Increment", "Minimum", "Maximum", "Subtract" },
             new[] { "dtVectors", "Vector_Type", "Grid_points:i", "Scale" },
             new[] { "dtPathlineSettings", "Start_time", "Freeze_transient:b", "Capture_constrain:b", "Direction", "Total_time", "Time_marker_increment", "Magnitude_longest", "Capture_wells", "Capture_lines", "Wells_Selected", "LineBoundaries_Selected" },
@@ -64,7 +65,7 @@ namespace Anaqsim
             new[] { "dtGeneral", "constant", "0", "" },
             new[] { "dtSolution", "10", "1.0", "0.01", "0.001", "0.001", "0.001", "0.001" },
             new[] { "dtCheck", "1", "1", "0.001" },
-            new[] { "dtWhatToPlot", "", "elements", "none", "", "true", "false", "false", "false", "false", "false", "false", "false" },
+            new[] { "dtWhatToPlot", "", "elements", "none", "", "true", "false", "false", "false", "false", "false", "false", "false", "10" },
             new[] { "dtContours", "h", "100", "", "", "", "no" },
             new[] { "dtVectors", "v", "25", "1" },
             new[] { "dtPathlineSettings", "0.0", "false", "false", "downstream", "1e30", "1e30", "0.01", "", "", "", "" },
@@ -108,6 +109,50 @@ namespace Anaqsim
             }
             SetSingleRows(ds);
             return ds;
+        }
+
+        /// <summary>Writes the tables with their schema (an .anaq file).</summary>
+        public static void Write(DataSet ds, string file)
+        {
+            ds.WriteXml(file, XmlWriteMode.WriteSchema);
+        }
+
+        /// <summary>Replaces the tables' rows with those of an .anaq file; columns the file lacks stay blank.</summary>
+        public static void Read(DataSet ds, string file)
+        {
+            ds.Clear();
+            ds.ReadXml(file, XmlReadMode.IgnoreSchema);
+            SetSingleRows(ds);
+        }
+
+        /// <summary>A file's path without its extension but with the dot: "C:/m/model." for "C:/m/model.anaq".</summary>
+        public static string FileRoot(string file)
+        {
+            return file.Substring(0, file.Length - System.IO.Path.GetExtension(file).Length) + ".";
+        }
+
+        /// <summary>Moves every coordinate of the input (X,Y cells and the rows of coordinate and surface texts) by (dx, dy).</summary>
+        public static void Shift(DataSet ds, double dx, double dy)
+        {
+            foreach (DataTable dt in ds.Tables)
+            {
+                foreach (string column in new[] { "X,Y", "Coordinates", "Surface_data_points" })
+                {
+                    if (!dt.Columns.Contains(column)) continue;
+                    foreach (DataRow row in dt.Rows)
+                    {
+                        if (row[column] == DBNull.Value) continue;
+                        var lines = Convert.ToString(row[column], CultureInfo.InvariantCulture).Split(Constant.Newline, StringSplitOptions.RemoveEmptyEntries);
+                        row[column] = string.Join("\n", Array.ConvertAll(lines, line =>
+                        {
+                            string[] v = line.Split(Constant.Delimiters, StringSplitOptions.RemoveEmptyEntries);
+                            v[0] = (double.Parse(v[0], CultureInfo.InvariantCulture) + dx).ToString(CultureInfo.InvariantCulture);
+                            v[1] = (double.Parse(v[1], CultureInfo.InvariantCulture) + dy).ToString(CultureInfo.InvariantCulture);
+                            return string.Join(", ", v);
+                        }));
+                    }
+                }
+            }
         }
 
         /// <summary>Gives each one-record table its row of starting values when it has none.</summary>

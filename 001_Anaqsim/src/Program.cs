@@ -1,0 +1,179 @@
+using System;
+using System.ComponentModel;
+using System.Data;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+
+namespace Anaqsim
+{
+    /// <summary>
+    /// The program's input and output controller: the input tables the data grid shows, the
+    /// open file, the plot settings read from the one-record tables, and the run log. The parts
+    /// that reach the main window are in Program.Window.cs; this part names no WPF type.
+    /// </summary>
+    public partial class Program
+    {
+        public DataSet dsModelInput;
+        public DataTable dtGeneral, dtSolution, dtCheck, dtTimeSteps, dtConfinedUnconfinedDomains, dtConfinedInterfaceDomains, dtUnconfinedInterfaceDomains,
+            dtWellQspec, dtWellHspec, dtWellQspecMulti, dtLineHspec, dtLineExternalHspecGradient, dtLineQnspec, dtLine3rdType2, dtLineQspec, dtLineRiver,
+            dtLineDrain2, dtLineLeakyBarrier2, dtLineHeter, dtAreaUni, dtAreaVarDom, dtAreaVarPoly, dtWellBasisPoints, dtSVASSurfaces, dtWhatToPlot,
+            dtContours, dtVectors, dtPathlineSettings, dtSinglePathlines, dtLinePathlines, dtAreaPathlines, dtCirclePathlines, dtWellPathlines, dtHydrographs,
+            dtLineConditionsTransient, dtCalibrateHeads, dtCalibrateHeadDifferences, dtCalibrateVelocities, dtCalibrateWellQs, dtCalibrateInternalLineQs,
+            dtLeakagePolygonArea;
+        /// <summary>The table the data grid shows.</summary>
+        public DataTable dtcurrent;
+        public string fileModelInput;
+        public bool AutomatedRun;
+        /// <summary>Where an automated run also writes the run log (the file named by the output-control file).</summary>
+        public StreamWriter outputfile;
+        public License NewLicense = new License();
+        public BackgroundWorker BWorker = new BackgroundWorker { WorkerReportsProgress = true, WorkerSupportsCancellation = true };
+        /// <summary>Receives the run log's text; set by the main window.</summary>
+        internal Action<string> LogSink;
+
+        /// <summary>The input tables, each one-record table with its row of starting values.</summary>
+        internal Program()
+        {
+            dsModelInput = InputTables.Build();
+            foreach (FieldInfo f in GetType().GetFields().Where(f => f.FieldType == typeof(DataTable) && f.Name != "dtcurrent")) f.SetValue(this, dsModelInput.Tables[f.Name]);
+        }
+
+        /// <summary>Path of the open model without its extension but with the dot, e.g. "C:/m/model." for "C:/m/model.anaq".</summary>
+        public string FileModelRoot => fileModelInput == null ? null : InputTables.FileRoot(fileModelInput);
+
+        public void RunLogAddLine(string s)
+        {
+            RunLogAddText(s + "\n");
+        }
+
+        public void RunLogAddText(string s)
+        {
+            if (AutomatedRun && outputfile != null) outputfile.Write(s);
+            LogSink?.Invoke(s);
+        }
+
+        public void ModelInputSetSingleRows()
+        {
+            InputTables.SetSingleRows(dsModelInput);
+        }
+
+        public void ModelInputSave(string file)
+        {
+            InputTables.Write(dsModelInput, file);
+            RunLogAddLine("Model input saved to " + file);
+        }
+
+        public void SetDataItem(DataTable dt, int row, int col, object value)
+        {
+            dt.Rows[row][col] = value;
+        }
+
+        public void ShiftModel(double x, double y)
+        {
+            InputTables.Shift(dsModelInput, x, y);
+            RunLogAddLine("Model shifted by " + Constant.SingleString(x) + ", " + Constant.SingleString(y));
+        }
+
+        /// <summary>Rebuilds Model.It from the input tables; an input error goes to the run log and leaves the model as it was.</summary>
+        public bool LoadModelInput()
+        {
+            try
+            {
+                Model.It = Model.FromTables(dsModelInput);
+                return true;
+            }
+            catch (InputException e)
+            {
+                RunLogAddLine("Input error: " + e.Message);
+                return false;
+            }
+        }
+
+        object Setting(DataTable dt, string column) => dt.Rows.Count == 0 ? DBNull.Value : dt.Rows[0][column];
+
+        string Text(DataTable dt, string column) => Convert.ToString(Setting(dt, column), CultureInfo.InvariantCulture);
+
+        bool Flag(string column) => Setting(dtWhatToPlot, column) is bool b && b;
+
+        /// <summary>A number of a one-record table; blank or unreadable gives the default.</summary>
+        double Number(DataTable dt, string column, double blank) =>
+            double.TryParse(Text(dt, column), NumberStyles.Float, CultureInfo.InvariantCulture, out double v) ? v : blank;
+
+        public string PlotElements => Text(dtWhatToPlot, "Elements");
+        public string PlotBasemap => Text(dtWhatToPlot, "Basemap");
+        public string PlotBasemapFile => Text(dtWhatToPlot, "Basemap_File");
+        public bool PlotContours => Flag("Contours");
+        public bool PlotVectors => Flag("Vectors");
+        public bool PlotPathlines => Flag("Pathlines");
+        public bool PlotAreaPathlinePolygons => Flag("Area_pathline_polygons");
+        public bool PlotSVASPolygons => Flag("SVAS_polygons");
+        public bool PlotCalibration => Flag("Calibration");
+        public bool PlotAnalysisInput => Flag("Analysis_inputs");
+        public bool PlotConvergence => Flag("Convergence");
+
+        /// <summary>The plot window xmin, ymin, xmax, ymax: the "Window" setting, or the model's extent when blank.</summary>
+        public double[] WindowCoords
+        {
+            get
+            {
+                string[] parts = Text(dtWhatToPlot, "Window").Split(Constant.Comma, StringSplitOptions.RemoveEmptyEntries);
+                if (parts.Length != 4) return Model.It.Limits;
+                return parts.Select(p => double.Parse(p, CultureInfo.InvariantCulture)).ToArray();
+            }
+        }
+
+        /// <summary>The longer side of the plot window.</summary>
+        public double WindowLength
+        {
+            get
+            {
+                double[] w = WindowCoords;
+                return Math.Max(w[2] - w[0], w[3] - w[1]);
+            }
+        }
+
+        /// <summary>Snap grid spacing, kept with the plot settings.</summary>
+        public double SnapGridSpacing
+        {
+            get => Number(dtWhatToPlot, "Snap_grid_spacing", 10);
+            set => dtWhatToPlot.Rows[0]["Snap_grid_spacing"] = value.ToString(CultureInfo.InvariantCulture);
+        }
+
+        public string ContourSurface => Text(dtContours, "Surface");
+        public int NContourPoints => (int)Number(dtContours, "Grid_points", 100);
+        /// <summary>Contour interval; 0 when blank, for an interval chosen from the values.</summary>
+        public double ContourIncrement => Number(dtContours, "Increment", 0);
+        /// <summary>Lowest and highest contour levels; NaN when blank, for the grid's own range.</summary>
+        public double ContourMinimum => Number(dtContours, "Minimum", double.NaN);
+        public double ContourMaximum => Number(dtContours, "Maximum", double.NaN);
+        public string ContourSubtract => Text(dtContours, "Subtract") == "" ? "no" : Text(dtContours, "Subtract");
+        public string VectorType => Text(dtVectors, "Vector_Type");
+        public int NVectorPoints => (int)Number(dtVectors, "Grid_points", 25);
+        public double VectorScale => Number(dtVectors, "Scale", 1);
+
+        static string[] Labels(params DataTable[] tables) => tables.SelectMany(t => t.Rows.Cast<DataRow>())
+            .Select(r => Convert.ToString(r[r.Table.Columns.Contains("Label") ? "Label" : "Label_unique"], CultureInfo.InvariantCulture)).Where(l => l != "").ToArray();
+
+        public string[] DomainNameList() => Labels(dtConfinedUnconfinedDomains, dtConfinedInterfaceDomains, dtUnconfinedInterfaceDomains);
+
+        public string[] SurfaceNameList() => Labels(dtSVASSurfaces);
+
+        /// <summary>Labels of the wells, or only those named as capturing pathlines (Capture_wells).</summary>
+        public string[] WellNameList(bool captured)
+        {
+            string[] all = Labels(dtWellQspec, dtWellHspec, dtWellQspecMulti);
+            return captured ? all.Where(Text(dtPathlineSettings, "Capture_wells").Split(Constant.Comma).Select(n => n.Trim()).Contains).ToArray() : all;
+        }
+
+        /// <summary>Labels of the line sinks inside domains, or only those named as capturing pathlines (Capture_lines).</summary>
+        public string[] InternalLineBoundaryNameList(bool captured)
+        {
+            var internals = new[] { dtLineHspec, dtLine3rdType2 }.SelectMany(t => t.Rows.Cast<DataRow>().Where(r => !(r["External"] is bool b && b)))
+                .Concat(new[] { dtLineQspec, dtLineRiver, dtLineDrain2 }.SelectMany(t => t.Rows.Cast<DataRow>()))
+                .Select(r => Convert.ToString(r["Label"], CultureInfo.InvariantCulture)).Where(l => l != "").ToArray();
+            return captured ? internals.Where(Text(dtPathlineSettings, "Capture_lines").Split(Constant.Comma).Select(n => n.Trim()).Contains).ToArray() : internals;
+        }
+    }
+}
