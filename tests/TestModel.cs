@@ -4,6 +4,9 @@ using System.Linq;
 using Anaqsim;
 using CenterSpace.NMath.Core;
 
+// Model.It and the pathline archives are shared by the whole program, so tests run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 /// <summary>Builds input tables the way the data grid fills them, and reads a solved model back.</summary>
 static class TestModel
 {

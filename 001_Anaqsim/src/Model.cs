@@ -238,6 +238,37 @@ namespace Anaqsim
             }
         }
 
+        /// <summary>Writes the strengths of every element in every solved step: element count, step count, then each element's strengths.</summary>
+        public void SaveSolution(string file)
+        {
+            var all = Domains.SelectMany(d => d.Elements).ToList();
+            using (var w = new BinaryWriter(File.Create(file)))
+            {
+                w.Write(all.Count);
+                w.Write(MaxSolveTimeStep + 1);
+                foreach (Element e in all)
+                {
+                    for (int k = 0; k <= MaxSolveTimeStep; k++) w.Write(e.S[k]);
+                }
+            }
+        }
+
+        /// <summary>Reads a saved solution into this model, which must be read from the same input.</summary>
+        public void LoadSolution(string file)
+        {
+            var all = Domains.SelectMany(d => d.Elements).ToList();
+            using (var r = new BinaryReader(File.OpenRead(file)))
+            {
+                int n = r.ReadInt32(), steps = r.ReadInt32();
+                if (n != all.Count || steps > NTimeStepsTotal) throw new InvalidDataException("The solution in " + file + " does not belong to this model input (" + n + " elements, " + steps + " steps; the input has " + all.Count + " and " + NTimeStepsTotal + ").");
+                foreach (Element e in all)
+                {
+                    for (int k = 0; k < steps; k++) e.S[k] = r.ReadDouble();
+                }
+                MaxSolveTimeStep = steps - 1;
+            }
+        }
+
         /// <summary>
         /// Solves every time step by Picard iteration: each iteration solves the linear system
         /// of the conditions linearised about the last iterate and moves the strengths by the

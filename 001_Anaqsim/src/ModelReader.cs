@@ -131,8 +131,9 @@ namespace Anaqsim
                 d.K3Bottom = r.Relative("K3_vertical_bottom_half", "K1", k1);
                 d.Porosity = r.Real("Porosity", 0.3);
                 string sto = r.Text("Storativity");
-                d.S = sto.StartsWith("Ss:") ? r.Relative("Storativity", "Ss:", 1) * d.Thickness : r.Real("Storativity", 0);
-                if (sto.StartsWith("Ss:") && !double.TryParse(sto.Substring(3), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out _)) throw r.Error("Storativity '" + sto + "' is not a number");
+                if (!sto.StartsWith("Ss:")) d.S = r.Real("Storativity", 0);
+                else if (double.TryParse(sto.Substring(3), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double ss)) d.S = ss * d.Thickness;
+                else throw r.Error("Storativity '" + sto + "' is not a number");
                 d.Sy = r.Real("Specific_yield", 0);
                 d.AlmostDry = dry;
                 d.TopCondition = new TopBotCondition(r.Text("Condition_Top") != "Head_dependent_flux", r.Reals("Top_flux_or_head", 0), null);

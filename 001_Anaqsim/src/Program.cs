@@ -91,6 +91,31 @@ namespace Anaqsim
             }
         }
 
+        /// <summary>Reports an automated run writes when its solve ends, as named in the output-control file.</summary>
+        string[] requestedReports = new string[0];
+
+        /// <summary>
+        /// Reads the output-control file of an automated run: its first line names the output
+        /// file (relative to the control file's folder), each further line a report written to
+        /// it when the solve ends. False, with the reason in the run log, when it can't be used.
+        /// </summary>
+        public bool OutputControlSetup(string file)
+        {
+            try
+            {
+                string[] lines = File.ReadAllLines(file).Select(l => l.Trim()).Where(l => l != "").ToArray();
+                if (lines.Length == 0) throw new IOException("it names no output file");
+                outputfile = new StreamWriter(Path.Combine(Path.GetDirectoryName(Path.GetFullPath(file)), lines[0]));
+                requestedReports = lines.Skip(1).ToArray();
+                return true;
+            }
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is ArgumentException)
+            {
+                RunLogAddLine("Output control file " + file + " can't be used: " + e.Message);
+                return false;
+            }
+        }
+
         object Setting(DataTable dt, string column) => dt.Rows.Count == 0 ? DBNull.Value : dt.Rows[0][column];
 
         string Text(DataTable dt, string column) => Convert.ToString(Setting(dt, column), CultureInfo.InvariantCulture);

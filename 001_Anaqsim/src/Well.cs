@@ -12,6 +12,8 @@ namespace Anaqsim
         internal Complex Zeta;
         /// <summary>Where the head of the well is read: the well's radius east of its centre.</summary>
         internal Probe AtRadius;
+        /// <summary>The radius in the domain plane (toward AtRadius): inside it the well's own term keeps its value there.</summary>
+        readonly double radiusLocal;
 
         internal Well(Domain d, Complex z, double radius, int steps)
         {
@@ -20,6 +22,7 @@ namespace Anaqsim
             Radius = radius;
             Zeta = d.ToLocal(z);
             AtRadius = new Probe(d, z + radius);
+            radiusLocal = (d.ToLocal(z + radius) - Zeta).Magnitude;
             S = new double[steps];
         }
 
@@ -31,6 +34,12 @@ namespace Anaqsim
         internal override void Unit(Complex zeta, out double phi, out Complex w)
         {
             Complex dz = zeta - Zeta;
+            if (dz.Magnitude < radiusLocal)
+            {
+                phi = Math.Log(radiusLocal) / (2 * Math.PI);
+                w = 0;
+                return;
+            }
             phi = Math.Log(dz.Magnitude) / (2 * Math.PI);
             w = -1 / (2 * Math.PI * dz);
         }

@@ -1,5 +1,3 @@
-using _Anaqsim_GPU;
-using _Anaqsim_New_Code;
 using CenterSpace.NMath.Core;
 using Microsoft.Win32;
 using System;
@@ -17,14 +15,6 @@ namespace Anaqsim
 {
 	public partial class Window1 : Window
 	{
-		public static int plottedLevel;
-
-		public static int plottedStrengthIndex;
-
-		public static int plottedPeriod;
-
-		public static bool plotReadyForTVI;
-
 		private void menuAnalysisCalibVelocity_Click(object sender, RoutedEventArgs e)
 		{
 			this.SetDGVMode(true, this.program.dtCalibrateVelocities, "calibration velocities");

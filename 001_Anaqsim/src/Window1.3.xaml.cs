@@ -20,15 +20,6 @@ namespace Anaqsim
     /// </summary>
     public partial class Window1 : System.Windows.Window
     {
-        public Program program;
-        private string plotinfo;
-
-        public vdScrollableControl.vdScrollableControl vdScrollableControl1;
-        private bool LockElementLayer = false;
-        private bool LockDigitizeLayer = false;
-        private bool LockBasemapLayer = true;
-        public static int plottedLevel=0;
-        public static int plottedStrengthIndex;
 
         // Make plot
         private void MakePlot(int level, bool justLayout, bool justSurface)

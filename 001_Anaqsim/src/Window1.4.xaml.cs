@@ -40,8 +40,6 @@ namespace Anaqsim
 
     public partial class Window1 : Window
     {
-        public static int plottedLevel;
-        public static bool plotReadyForTVI;
 
 
 

@@ -1,5 +1,4 @@
 using CenterSpace.NMath.Core;
-using ManagedCuda;
 using Microsoft.Office.Interop.Excel;
 using Microsoft.Win32;
 using System;
@@ -38,11 +37,8 @@ using vdScrollableControl;
 
 namespace Anaqsim
 {
-    public partial class Window1 : System.Windows.Window, System.Windows.Markup.IComponentConnector
+    public partial class Window1 : System.Windows.Window
     {
-        public static int plottedLevel;
-        public static int plottedStrengthIndex;
-        public static bool plotReadyForTVI;
 
         void menuGraphTransientQSpecWellH_Click(object sender, RoutedEventArgs e)
         {

@@ -46,12 +46,6 @@ namespace Anaqsim {
 		}
 
 		/// <summary>
-		/// The model level currently plotted. Contour export, domain lookup and well checks all use
-		/// it, so they act on the level shown.
-		/// </summary>
-		static public int plottedLevel;
-
-		/// <summary>
 		/// A checked menu item means snapping is allowed, so the layer is unlocked. Missing layers
 		/// are skipped, but the flag below always records the choice.
 		/// </summary>

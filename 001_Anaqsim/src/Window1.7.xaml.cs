@@ -24,11 +24,6 @@ namespace Anaqsim {
     /// Interaction logic for Window1.xaml
     /// </summary>
     public partial class Window1 : System.Windows.Window {
-        // keep track of what level for the plot
-        public static int plottedLevel;
-
-        // keep track of whether to update plot for transient viewing
-        public static bool plotReadyForTVI;
 
         /// <summary>
 		/// event handler for cell edit ending
@@ -81,7 +76,7 @@ namespace Anaqsim {
                     case "h*_start":	// for river line boundary
                     case "Stage_start":	// for river line boundary
 					case "Bottom_flux_or_head":	// semi-confined well
-                    case "Normal_flux__start":	// for general flux-specified line
+                    case "Normal_flux_start":	// for general flux-specified line
                     case "h_start":	// for drain line boundary
                     case "h_end":	// for drain line boundary
                     case "h*_end":	// for river line boundary

@@ -37,15 +37,12 @@ namespace Anaqsim
         public vdScrollableControl.vdScrollableControl vdScrollableControl1;
 
         private static gPoint rightClickPt;
-        public static int plottedLevel;
-        public static int plottedStrengthIndex;
-        public static int plottedPeriod;
-        public static bool plotReadyForTVI;
         private bool LockElementLayer = false;
         private bool LockDigitizeLayer = false;
         private bool LockBasemapLayer = true;
         public Window1( string[] args) {
             InitializeComponent();
+            SetCaptions();
             InitializeVectorDrawControl();
             program = new Program(true,this);
             license = new License();
@@ -188,7 +185,7 @@ namespace Anaqsim
                         // The header list is read at the strength index plus one, so entry 0 is
                         // never shown here; with a strength index of 0 this shows entry 1.
                         tviPeriodStepTime.Header = Model.It.PeriodAndStepandTime[plottedStrengthIndex + 1];
-                        time = plottedPeriod;
+                        time = plottedStrengthIndex;
                     }
                     Domain d = Model.It.GetDomain(didx);
                     Spot spot = new Spot(d, new CenterSpace.NMath.Core.DoubleComplex(
@@ -368,7 +365,7 @@ namespace Anaqsim
         }
         private void BaseControl_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
         {
-            System.Windows.Controls.ContextMenu contextMenu = (System.Windows.Controls.ContextMenu)FindResource("PlotContextMenu");
+            System.Windows.Controls.ContextMenu contextMenu = (System.Windows.Controls.ContextMenu)FindResource("cmenuPlot");
             if (e.Button == System.Windows.Forms.MouseButtons.Right)
             {
                     // The point in drawing coordinates is saved for the context menu commands,

@@ -15,7 +15,6 @@ namespace Anaqsim
 {
     public partial class Window1 : Window
     {
-        public static int plottedLevel;
 
         /// <summary>
         /// Shows a table in the grid. Pending edits on the table shown before are committed, then

@@ -226,7 +226,7 @@ namespace Anaqsim
         /// The last child of the plot panel, so it fills whatever space the map menu and data tree
         /// leave.
         /// </summary>
-        internal Grid MainGrid;
+        internal System.Windows.Controls.Grid MainGrid;
 
         // data tab
         internal TabItem tabData;
@@ -535,7 +535,7 @@ namespace Anaqsim
             tviLeakageFactorUp = AddTreeItem(tvXYData);
             tviLeakageFactorDown = AddTreeItem(tvXYData);
 
-            MainGrid = new Grid();
+            MainGrid = new System.Windows.Controls.Grid();
             plotPanel.Children.Add(MainGrid);
 
             // data tab

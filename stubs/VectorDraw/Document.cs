@@ -280,7 +280,7 @@ namespace VectorDraw.Professional.vdObjects
                 case vdCircle c: kind = "CIRCLE"; data = P(c.Center).Append(N(c.Radius)); break;
                 case vdEllipse e: kind = "ELLIPSE"; data = P(e.Center).Concat(new[] { N(e.MajorLength), N(e.MinorLength), N(e.MajorAngle) }); break;
                 case vdPolyline p: kind = "POLYLINE"; data = p.VertexList.SelectMany(P); break;
-                case vdInsert i: kind = "INSERT"; data = P(i.InsertionPoint).Concat(new[] { N(i.Rotation), i.Block?.Name }); break;
+                case vdInsert i: kind = "INSERT"; data = P(i.InsertionPoint).Concat(new[] { N(i.Rotation), i.Block?.Name, N(i.Xscale), N(i.Yscale) }); break;
                 case vdText t: kind = "TEXT"; data = P(t.InsertionPoint).Concat(new[] { N(t.Height), t.TextString }); break;
                 case vdPoint pt: kind = "POINT"; data = P(pt.InsertionPoint); break;
                 default: return null;
@@ -302,7 +302,7 @@ namespace VectorDraw.Professional.vdObjects
                     var pl = new vdPolyline();
                     for (int i = 6; i + 2 < f.Length; i += 3) pl.AppendVertex(new Vertex(Pt(i)));
                     fig = pl; break;
-                case "INSERT": fig = new vdInsert { InsertionPoint = Pt(6), Rotation = D(9), Block = Blocks.FindName(f[10]) }; break;
+                case "INSERT": fig = new vdInsert { InsertionPoint = Pt(6), Rotation = D(9), Block = Blocks.FindName(f[10]), Xscale = f.Length > 12 ? D(11) : 1, Yscale = f.Length > 12 ? D(12) : 1 }; break;
                 case "TEXT": fig = new vdText { InsertionPoint = Pt(6), Height = D(9), TextString = f[10] }; break;
                 case "POINT": fig = new vdPoint { InsertionPoint = Pt(6) }; break;
                 default: return null;

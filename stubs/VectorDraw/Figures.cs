@@ -346,8 +346,10 @@ namespace VectorDraw.Professional.vdFigures
         public gPoint InsertionPoint { get; set; } = new gPoint();
         /// <summary>Radians, counter-clockwise.</summary>
         public double Rotation { get; set; }
+        public double Xscale { get; set; } = 1;
+        public double Yscale { get; set; } = 1;
 
-        /// <summary>The block's figures turned by Rotation and moved to InsertionPoint.</summary>
+        /// <summary>The block's figures scaled, turned by Rotation and moved to InsertionPoint.</summary>
         internal override List<gPoint> Outline()
         {
             var pts = new List<gPoint>();
@@ -355,7 +357,7 @@ namespace VectorDraw.Professional.vdFigures
             double c = Math.Cos(Rotation), s = Math.Sin(Rotation);
             foreach (vdFigure f in Block.Entities)
                 foreach (var p in f.Outline())
-                    pts.Add(new gPoint(InsertionPoint.x + c * p.x - s * p.y, InsertionPoint.y + s * p.x + c * p.y, InsertionPoint.z + p.z));
+                    pts.Add(new gPoint(InsertionPoint.x + c * Xscale * p.x - s * Yscale * p.y, InsertionPoint.y + s * Xscale * p.x + c * Yscale * p.y, InsertionPoint.z + p.z));
             return pts;
         }
     }
