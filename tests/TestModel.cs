@@ -30,6 +30,10 @@ static class TestModel
     public static string Coords(params double[] xy) =>
         string.Join("\n", Enumerable.Range(0, xy.Length / 2).Select(i => xy[2 * i].ToString(CultureInfo.InvariantCulture) + ", " + xy[2 * i + 1].ToString(CultureInfo.InvariantCulture)));
 
+    /// <summary>A closed 24-sided polygon of the radius at the origin, counter-clockwise.</summary>
+    public static double[] Ring(double radius) =>
+        Enumerable.Range(0, 25).SelectMany(i => new[] { radius * System.Math.Cos(i * System.Math.PI / 12), radius * System.Math.Sin(i * System.Math.PI / 12) }).ToArray();
+
     public static DataSet Domain(this DataSet ds, string label, double top, double bottom, double k, string type = "confined", int level = 1) =>
         ds.Add("dtConfinedUnconfinedDomains", "Label_unique", label, "Level", level, "Domain_Type", type, "Top_elevation", top, "Bottom_elevation", bottom, "K1_horizontal", k);
 

@@ -15,6 +15,12 @@ namespace Anaqsim
         {
         }
 
+        /// <summary>Opens the main window with the command-line arguments; the window shows itself.</summary>
+        private void Application_Startup(object sender, StartupEventArgs e)
+        {
+            new Window1(e.Args);
+        }
+
         [HandleProcessCorruptedStateExceptions]
         [SecurityCritical]
         private void Application_DispatcherUnhandledException(object sender, System.Windows.Threading.DispatcherUnhandledExceptionEventArgs e)

@@ -227,7 +227,7 @@ namespace Anaqsim
         }
 
         /// <summary>The contour lines of one level, chained from the cell crossings (edge points shared by neighbouring cells).</summary>
-        internal List<List<Complex>> Trace(double c)
+        List<List<Complex>> Trace(double c)
         {
             var pos = new Dictionary<int, Complex>();
             var adj = new Dictionary<int, List<int>>();

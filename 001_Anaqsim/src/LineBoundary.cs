@@ -110,21 +110,22 @@ namespace Anaqsim
 
         /// <summary>
         /// Water the line takes from the aquifer in a step: the sum of its line sinks, or, for
-        /// an external line, the discharge out of the domain across it.
+        /// an external line, the discharge out of the domain across it, integrated by
+        /// Gauss-Legendre quadrature along each piece just inside it (where the control points are).
         /// </summary>
         public virtual double TotalQ(int timeIndex)
         {
             double q = 0;
-            if (!External)
+            foreach (LineElement e in Linesink)
             {
-                foreach (LineElement e in Linesink) q += e.PerLength(timeIndex) * e.L;
-                return q;
-            }
-            for (int i = 0; i < Linesink.Count; i++)
-            {
-                Complex n = Linesink[i].Normal * SideOf(Linesink[i], Domain) * -1;
-                Complex dis = Control[i].Discharge(timeIndex);
-                q += (dis.Real * n.Real + dis.Imaginary * n.Imaginary) * Linesink[i].L;
+                if (!External)
+                {
+                    q += e.PerLength(timeIndex) * e.L;
+                    continue;
+                }
+                int side = SideOf(e, Domain);
+                Complex off = side * 1e-7 * e.L * e.Normal;
+                q -= side * Model.FluxAcross(Domain, e.Sp1.C + off, e.Sp2.C + off, timeIndex, 2);
             }
             return q;
         }

@@ -19,7 +19,7 @@ namespace Anaqsim
         public List<HydrographPoint> HydrographPts = new List<HydrographPoint>();
         public List<LineConditionsTransient> LineCondTrans = new List<LineConditionsTransient>();
 
-        static IEnumerable<InputRow> Rows(DataSet ds, string table) =>
+        static IEnumerable<InputRow> InputRows(DataSet ds, string table) =>
             ds.Tables[table].Rows.Cast<DataRow>().Where(r => r.RowState != DataRowState.Deleted).Select(r => new InputRow(r));
 
         /// <summary>True for a row whose Show box is ticked, or for any row of a table without one.</summary>
@@ -37,8 +37,8 @@ namespace Anaqsim
         /// <summary>Reads the hydrograph points and the transient line conditions; called when the model is read.</summary>
         internal void ReadAnalysisInputs(DataSet ds)
         {
-            foreach (InputRow r in Rows(ds, "dtHydrographs")) HydrographPts.Add(new HydrographPoint { Label = r.Label, Sp = SpotOf(r) });
-            foreach (InputRow r in Rows(ds, "dtLineConditionsTransient"))
+            foreach (InputRow r in InputRows(ds, "dtHydrographs")) HydrographPts.Add(new HydrographPoint { Label = r.Label, Sp = SpotOf(r) });
+            foreach (InputRow r in InputRows(ds, "dtLineConditionsTransient"))
             {
                 int n = r.Int("Points_on_line", 100);
                 if (n < 2) throw r.Error("Points_on_line must be at least 2");
@@ -92,29 +92,32 @@ namespace Anaqsim
 
         /// <summary>
         /// Mode "log": the title, the header and the rows, tab separated, numbers in single
-        /// precision. Mode "csv": the header and rows written to the file (numbers in full, NaN
-        /// blank) and a line naming it.
+        /// precision. Mode "csv": the header and rows written to the file and a line naming it.
         /// </summary>
         internal static string Table(string mode, string file, string title, string[] header, IEnumerable<object[]> rows)
         {
-            bool csv = mode == "csv";
-            string Cell(object o)
-            {
-                if (o is double v) return double.IsNaN(v) ? "" : csv ? v.ToString("R", CultureInfo.InvariantCulture) : Constant.SingleString(v);
-                string s = Convert.ToString(o, CultureInfo.InvariantCulture);
-                return csv && (s.Contains(",") || s.Contains("\"")) ? "\"" + s.Replace("\"", "\"\"") + "\"" : s;
-            }
-            var lines = new[] { header.Cast<object>().ToArray() }.Concat(rows).Select(r => string.Join(csv ? "," : "\t", r.Select(Cell)));
-            if (!csv) return title + "\n" + string.Join("\n", lines);
+            if (mode != "csv") return title + "\n" + string.Join("\n", TableLines(false, header, rows));
             try
             {
-                File.WriteAllLines(file, lines);
+                File.WriteAllLines(file, TableLines(true, header, rows));
                 return title + " written to csv file: " + file;
             }
             catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is ArgumentException)
             {
                 return title + ": csv file " + file + " can't be written: " + e.Message;
             }
+        }
+
+        /// <summary>The header and rows as lines: csv (numbers in full, NaN blank, texts quoted where needed) or tab separated.</summary>
+        internal static IEnumerable<string> TableLines(bool csv, string[] header, IEnumerable<object[]> rows)
+        {
+            string Cell(object o)
+            {
+                if (o is double v) return double.IsNaN(v) ? "" : csv ? v.ToString("R", CultureInfo.InvariantCulture) : Constant.SingleString(v);
+                string s = Convert.ToString(o, CultureInfo.InvariantCulture);
+                return csv && (s.Contains(",") || s.Contains("\"")) ? "\"" + s.Replace("\"", "\"\"") + "\"" : s;
+            }
+            return new[] { header.Cast<object>().ToArray() }.Concat(rows).Select(r => string.Join(csv ? "," : "\t", r.Select(Cell)));
         }
 
         /// <summary>Lines of "x, y" (or "x y") as points; at least three for a polygon.</summary>

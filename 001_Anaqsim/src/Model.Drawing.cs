@@ -49,9 +49,9 @@ namespace Anaqsim
             {
                 if (b is BCLineHeter h ? h.Pairs.Any(p => On(p.Left)) : On(b.Domain)) AddPolyline(doc, b.Vertices, LinePrefix(b) + b.Label);
             }
-            foreach (BCSingleWellQspec w in BCSWellQ.Where(w => On(w.Well.Domain))) AddInsert(doc, "AnAqSim well", w.Well.Spwell.C, 0, "Discharge-specified well " + w.Label);
-            foreach (BCSingleWellHspec w in BCSWellH.Where(w => On(w.Well.Domain))) AddInsert(doc, "AnAqSim well", w.Well.Spwell.C, 0, "Head-specified well " + w.Label);
-            foreach (BCMultiWellQspec w in BCMWellQ.Where(w => w.Well.Any(x => On(x.Domain)))) AddInsert(doc, "AnAqSim well", w.Well[0].Spwell.C, 0, "Discharge-specified multi-domain well " + w.Label);
+            foreach (BCSingleWellQspec w in BCSWellQ.Where(w => On(w.Well.Domain))) AddInsert(vd, "AnAqSim well", w.Well.Spwell.C, 0, "Discharge-specified well " + w.Label);
+            foreach (BCSingleWellHspec w in BCSWellH.Where(w => On(w.Well.Domain))) AddInsert(vd, "AnAqSim well", w.Well.Spwell.C, 0, "Head-specified well " + w.Label);
+            foreach (BCMultiWellQspec w in BCMWellQ.Where(w => w.Well.Any(x => On(x.Domain)))) AddInsert(vd, "AnAqSim well", w.Well[0].Spwell.C, 0, "Discharge-specified multi-domain well " + w.Label);
         }
 
         /// <summary>
@@ -61,7 +61,6 @@ namespace Anaqsim
         /// </summary>
         public void DrawControlPointsDetails(vdScrollableControl.vdScrollableControl vd, int level, bool details, bool control)
         {
-            vdDocument doc = vd.BaseControl.ActiveDocument;
             foreach (LineBoundary b in LineBoundaries())
             {
                 var sets = b is BCLineHeter h ? h.Pairs.SelectMany(p => new[] { (p.LeftPieces, p.LeftProbes), (p.RightPieces, p.RightProbes) }) : new[] { (b.Linesink, b.Control) };
@@ -70,16 +69,16 @@ namespace Anaqsim
                     for (int i = 0; i < pieces.Count; i++)
                     {
                         Complex a = pieces[i].Sp1.C, e = pieces[i].Sp2.C;
-                        if (control) AddInsert(doc, "AnAqSim controlpt", probes[i].Z, (e - a).Phase, "Control point: " + b.Label);
-                        if (details) AddInsert(doc, "AnAqSim linenode", a, 0, "Line node: " + b.Label);
-                        if (details && i == pieces.Count - 1) AddInsert(doc, "AnAqSim linenode", e, 0, "Line node: " + b.Label);
+                        if (control) AddInsert(vd, "AnAqSim controlpt", probes[i].Z, (e - a).Phase, "Control point: " + b.Label);
+                        if (details) AddInsert(vd, "AnAqSim linenode", a, 0, "Line node: " + b.Label);
+                        if (details && i == pieces.Count - 1) AddInsert(vd, "AnAqSim linenode", e, 0, "Line node: " + b.Label);
                     }
                 }
             }
             if (!control) return;
             foreach (Domain d in Domains.Where(d => d.Level == level))
             {
-                foreach (VerticalPoint v in d.Samples) AddInsert(doc, "AnAqSim controlpt", v.P.Z, 0, "Area sink control point: " + d.Label);
+                foreach (VerticalPoint v in d.Samples) AddInsert(vd, "AnAqSim controlpt", v.P.Z, 0, "Area sink control point: " + d.Label);
             }
         }
 
@@ -104,18 +103,10 @@ namespace Anaqsim
             return pl;
         }
 
-        /// <summary>An insert of a block on the active layer; rotation in radians.</summary>
-        internal static void AddInsert(vdDocument doc, string block, Complex z, double rotation, string tooltip)
+        /// <summary>An insert of a block on the active layer, in the layer's colour; rotation in radians.</summary>
+        internal static void AddInsert(vdScrollableControl.vdScrollableControl vd, string block, Complex z, double rotation, string tooltip)
         {
-            var ins = new vdInsert();
-            ins.SetUnRegisterDocument(doc);
-            ins.setDocumentDefaults();
-            ins.Block = doc.Blocks.FindName(block);
-            ins.InsertionPoint = new gPoint(z.Real, z.Imaginary);
-            ins.Rotation = rotation;
-            ins.PenColor.ByLayer = true;
-            ins.ToolTip = tooltip;
-            doc.ActiveLayOut.Entities.AddItem(ins);
+            CadDraw.Insert(vd, block, z.Real, z.Imaginary, rotation, 1, tooltip).PenColor.ByLayer = true;
         }
     }
 }

@@ -55,6 +55,7 @@ namespace Anaqsim
         {
             var m = new Model();
             new ModelReader(ds, m).Read();
+            m.ReadAnalysisInputs(ds);
             return m;
         }
 

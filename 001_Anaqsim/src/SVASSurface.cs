@@ -24,5 +24,11 @@ namespace Anaqsim
             }
             return sv / sw;
         }
+
+        /// <summary>Draws each data point (block "AnAqSim Surface Data Point") on the active layer with its value as tooltip.</summary>
+        public void DrawDataPoints(vdScrollableControl.vdScrollableControl vd)
+        {
+            foreach (double[] p in Points) Model.AddInsert(vd, "AnAqSim Surface Data Point", new Complex(p[0], p[1]), 0, Label + ": " + Constant.SingleString(p[2]));
+        }
     }
 }
