@@ -109,7 +109,7 @@ public class EngineReportTests
         Model m = Strip().Solve();
         Spot[] pts = new[] { 10.0, 50, 90 }.Select((y, i) => new Spot(m.Domains[0], new DoubleComplex(i == 1 ? 60 : 50, y), true, true)).ToArray();
         Assert.Equal(2.5 * 80, m.QbetweenPolyline(pts, 0), 0.05);
-        Assert.Equal(-2.5 * 80, m.QbetweenPolyline(pts.Reverse().ToArray(), 0), 0.05);
+        Assert.Equal(-2.5 * 80, m.QbetweenPolyline(Enumerable.Reverse(pts).ToArray(), 0), 0.05);
     }
 
     [Fact]

@@ -29,6 +29,18 @@ namespace Anaqsim
             return VerticalLeakage(sp, timeIndex).Sum() + FluxIntoStorage(sp, timeIndex);
         }
 
+        /// <summary>Fills in the spot at the plotted time step.</summary>
+        public void ContributionTotalOutput(Spot sp)
+        {
+            ContributionTotal(sp, PlotStep);
+        }
+
+        /// <summary>The extraction of the domain's area sinks at the spot at the plotted time step.</summary>
+        public double ExtractionOutput(Spot sp)
+        {
+            return Extraction(sp, PlotStep);
+        }
+
         /// <summary>The extraction of the domain's area sinks at the spot in the last solved step.</summary>
         public double Extraction(Spot sp)
         {

@@ -252,7 +252,7 @@ namespace Anaqsim
                         int i = pieces.FindIndex(p => (p[0] - end).Magnitude <= tol || (p[p.Length - 1] - end).Magnitude <= tol);
                         if (i < 0) throw new InputException("Domain '" + d.Label + "': its boundary lines do not close; the outline ends at (" + Constant.SingleString(end.Real) + ", " + Constant.SingleString(end.Imaginary) + ")");
                         Complex[] next = pieces[i];
-                        if ((next[0] - end).Magnitude > tol) next = next.Reverse().ToArray();
+                        if ((next[0] - end).Magnitude > tol) next = Enumerable.Reverse(next).ToArray();
                         loop.AddRange(next.Skip(1));
                         pieces.RemoveAt(i);
                     }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Globalization;
@@ -79,15 +80,117 @@ namespace Anaqsim
         /// <summary>Rebuilds Model.It from the input tables; an input error goes to the run log and leaves the model as it was.</summary>
         public bool LoadModelInput()
         {
+            return Read(() => Model.It = Model.FromTables(dsModelInput));
+        }
+
+        /// <summary>Reads the check settings into the solved model; false, with the reason in the run log, when there is no solution or a setting is bad.</summary>
+        public bool LoadCheckInfo()
+        {
+            return Read(() =>
+            {
+                if (Model.It.MaxSolveTimeStep < 0) throw new InputException("there is no solution to check; solve the model first");
+                Model.It.ReadCheckSettings(dsModelInput);
+            });
+        }
+
+        public bool LoadCalibrationInput()
+        {
+            return Read(() => Model.It.ReadCalibration(dsModelInput));
+        }
+
+        bool Read(Action read)
+        {
             try
             {
-                Model.It = Model.FromTables(dsModelInput);
+                read();
                 return true;
             }
             catch (InputException e)
             {
                 RunLogAddLine("Input error: " + e.Message);
                 return false;
+            }
+        }
+
+        public void SaveSolution(string file)
+        {
+            Model.It.SaveSolution(file);
+            RunLogAddLine("Solution saved to " + file);
+        }
+
+        /// <summary>Loads the model from the tables and reads a saved solution into it; throws when either fails.</summary>
+        public void LoadSolution(string file)
+        {
+            if (!LoadModelInput()) throw new InvalidDataException("The model input has errors (see the run log).");
+            Model.It.LoadSolution(file);
+            RunLogAddLine("Solution loaded from " + file);
+        }
+
+        /// <summary>Writes where the model from the tables needs initial heads (.ihl).</summary>
+        public void SaveHeadLocations(string file)
+        {
+            if (!LoadModelInput()) return;
+            List<double[]> locations = Model.It.HeadLocations();
+            Model.WriteHeads(file, locations);
+            RunLogAddLine(locations.Count + " head locations saved to " + file);
+        }
+
+        /// <summary>Writes the contour grid of a level as the binary .cgd that contour Subtract reads back.</summary>
+        public void SaveContourGridDataBinary(string file, int level)
+        {
+            new Grid(WindowCoords, NContourPoints, ContourSurface, level, 0).SaveBinary(file);
+            RunLogAddLine("Contour grid saved to " + file);
+        }
+
+        public void SaveContourGridDataAscii(string file, int level)
+        {
+            new Grid(WindowCoords, NContourPoints, ContourSurface, level, 0).SaveAscii(file);
+            RunLogAddLine("Contour grid saved to " + file);
+        }
+
+        /// <summary>Writes the pathlines as X, Y, Z, Time rows, or only their start points.</summary>
+        public void SavePathlineDataAscii(string file, bool justStartPoints)
+        {
+            using (var w = new StreamWriter(file))
+            {
+                w.WriteLine(justStartPoints ? "Label, X, Y, Z" : "Label, X, Y, Z, Time");
+                foreach (PathlineArchive a in Pathline.pathlineArchives)
+                {
+                    if (justStartPoints) w.WriteLine(string.Join(", ", a.PathlineLabel, F(a.StartPoint.Item1), F(a.StartPoint.Item2), F(a.StartPoint.Item3)));
+                    else foreach (var p in a.PathLine) w.WriteLine(string.Join(", ", a.PathlineLabel, F(p.Item1), F(p.Item2), F(p.Item3), F(p.Item4)));
+                }
+            }
+            RunLogAddLine("Pathline data saved to " + file);
+        }
+
+        static string F(double v) => v.ToString(CultureInfo.InvariantCulture);
+
+        public void WritePathlinesCapturedToRunLog()
+        {
+            RunLogAddLine(Pathline.CapturedSummary());
+        }
+
+        /// <summary>Writes the reports the output-control file asks for to the run log (and so to the output file).</summary>
+        internal void WriteRequestedReports()
+        {
+            Model m = Model.It;
+            foreach (string name in requestedReports)
+            {
+                switch (name)
+                {
+                    case "Check": if (LoadCheckInfo()) m.Check(this, true, true, false, null); break;
+                    case "CheckHSpecWellQ": RunLogAddLine(m.CheckHSpecWellQ("log", null)); break;
+                    case "CheckQSpecWellH": RunLogAddLine(m.CheckQSpecWellH("log", null)); break;
+                    case "CheckQSpecMultiWellQs": RunLogAddLine(m.CheckQSpecMultiWellQs("log", null)); break;
+                    case "CheckHSpecLinesinkQ": RunLogAddLine(m.CheckHSpecLinesinkQ("log", null)); break;
+                    case "CheckRiverLinesinkQ": RunLogAddLine(m.CheckRiverLinesinkQ(true, "log", null)); break;
+                    case "DischargesAcrossExternalBoundaries": RunLogAddLine(m.DischargesAcrossExternalBoundaries("log", null)); break;
+                    case "HeadHydrographs": RunLogAddLine(m.HeadHydrographs("log", null, false)); break;
+                    case "DrawdownHydrographs": RunLogAddLine(m.HeadHydrographs("log", null, true)); break;
+                    case "WriteLeakagePolygonAreas": RunLogAddLine(m.WriteLeakagePolygonAreas(this, "log", null)); break;
+                    case "CalibrationText": if (LoadCalibrationInput()) RunLogAddLine(m.CalibrationText(false)); break;
+                    default: RunLogAddLine("Output control: unknown report '" + name + "'"); break;
+                }
             }
         }
 

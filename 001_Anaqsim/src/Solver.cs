@@ -59,7 +59,7 @@ namespace Anaqsim
 
         internal double[] Solve()
         {
-            return a.LU().Solve(Vector<double>.Build.DenseOfArray(b)).ToArray();
+            return a.LU().Solve(MathNet.Numerics.LinearAlgebra.Vector<double>.Build.DenseOfArray(b)).ToArray();
         }
     }
 }

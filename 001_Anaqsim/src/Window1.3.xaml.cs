@@ -25,6 +25,7 @@ namespace Anaqsim
         private void MakePlot(int level, bool justLayout, bool justSurface)
         {
             System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
+            Model.It.PlotStep = plottedStrengthIndex;
 
             double[] w = program.WindowCoords; // convenience
 
