@@ -144,4 +144,33 @@ public class EngineSteadyTests
         ds.Tables[table].Rows[0][column] = value;
         Assert.Contains(message, Assert.Throws<InputException>(() => Model.FromTables(ds)).Message);
     }
+
+    [Fact]
+    public void ReadOutOfAPointGivesItsConditionsNeighboursAndLeakageFactors()
+    {
+        DataSet ds = Circle(0);
+        DataSet lower = Circle(0, 2, "L");
+        foreach (DataTable t in new[] { "dtConfinedUnconfinedDomains", "dtLineHspec" }.Select(n => lower.Tables[n]))
+            foreach (DataRow r in t.Rows) ds.Tables[t.TableName].ImportRow(r);
+        DataRow up = ds.Tables["dtConfinedUnconfinedDomains"].Rows[0], low = ds.Tables["dtConfinedUnconfinedDomains"].Rows[1];
+        up["Top_flux_or_head"] = "0.002";
+        low["Condition_Bottom"] = "Head_dependent_flux";
+        low["Bottom_flux_or_head"] = "-3";
+        low["K3_vertical_top_half"] = "0.5";
+        Model m = Model.FromTables(ds);
+        var spot = new Spot(m.GetDomain(m.InsideDomain(10, 20, 1)), new CenterSpace.NMath.Core.DoubleComplex(10, 20), true, true);
+        TopBotCondition[] c = m.TopAndBottomCondition(spot);
+        Assert.True(c[0].SpecFlux);
+        Assert.Equal(0.002, c[0].SpecValue(spot.Z, 0));
+        Assert.Equal(new[] { 1, -1 }, m.NextDomainsBelowAndAbove(10, 20, 1));
+        Domain u = m.GetDomain(0), l = m.GetDomain(1);
+        Assert.True(m.TopAndBottomCondition(new Spot(l, spot.Z, true, false))[1].SpecHead);
+        double cSum = 10 / 10.0 + 10 / 0.5;
+        Assert.Equal(Math.Sqrt(cSum * 200 * 200 / 400), Domain.LeakageFactorTwo(u, l), 12);
+        double d = 50;
+        Assert.Equal(-1, m.BCLH[0].ClosestSegment(new CenterSpace.NMath.Core.DoubleComplex(0, 0), ref d));
+        Assert.Equal(50, d);
+        int piece = m.BCLH[0].ClosestSegment(new CenterSpace.NMath.Core.DoubleComplex(1010, 5), ref d);
+        Assert.True(piece >= 0 && d < 20);
+    }
 }
