@@ -26,6 +26,17 @@ public class EngineSteadyTests
             .Line("dtLineHspec", domain, "ring", xy, "External", true, "h_start", head, "h_end", head);
     }
 
+    /// <summary>Domain D on level 1 above domain L on level 2, both inside the same ring.</summary>
+    static DataSet TwoLevels()
+    {
+        DataSet ds = Circle(0);
+        DataSet lower = Circle(0, 2, "L");
+        foreach (DataTable t in new[] { "dtConfinedUnconfinedDomains", "dtLineHspec" }.Select(n => lower.Tables[n]))
+            foreach (DataRow r in t.Rows) ds.Tables[t.TableName].ImportRow(r);
+        ds.Tables["dtLineHspec"].Rows[1]["Label"] = "ring 2";
+        return ds;
+    }
+
     [Fact]
     public void UniformFlowBetweenTwoHeadSpecifiedSides()
     {
@@ -101,11 +112,7 @@ public class EngineSteadyTests
     [Fact]
     public void LeakageOutOfTheLowerLevelEntersTheUpper()
     {
-        DataSet ds = Circle(0);
-        DataSet lower = Circle(0, 2, "L");
-        foreach (DataTable t in new[] { "dtConfinedUnconfinedDomains", "dtLineHspec" }.Select(n => lower.Tables[n]))
-            foreach (DataRow r in t.Rows) ds.Tables[t.TableName].ImportRow(r);
-        ds.Tables["dtLineHspec"].Rows[1]["Label"] = "ring 2";
+        DataSet ds = TwoLevels();
         ds.Tables["dtConfinedUnconfinedDomains"].Rows[0]["K3_vertical_bottom_half"] = "0.01";
         ds.Add("dtWellQspec", "Label", "W", "Domain", "L", "X,Y", "0, 0", "Radius", "0.2", "Discharge", "500");
         Model m = ds.Solve();
@@ -148,10 +155,7 @@ public class EngineSteadyTests
     [Fact]
     public void ReadOutOfAPointGivesItsConditionsNeighboursAndLeakageFactors()
     {
-        DataSet ds = Circle(0);
-        DataSet lower = Circle(0, 2, "L");
-        foreach (DataTable t in new[] { "dtConfinedUnconfinedDomains", "dtLineHspec" }.Select(n => lower.Tables[n]))
-            foreach (DataRow r in t.Rows) ds.Tables[t.TableName].ImportRow(r);
+        DataSet ds = TwoLevels();
         DataRow up = ds.Tables["dtConfinedUnconfinedDomains"].Rows[0], low = ds.Tables["dtConfinedUnconfinedDomains"].Rows[1];
         up["Top_flux_or_head"] = "0.002";
         low["Condition_Bottom"] = "Head_dependent_flux";
