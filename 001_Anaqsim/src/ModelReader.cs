@@ -50,6 +50,7 @@ namespace Anaqsim
             ReadDomains("dtConfinedUnconfinedDomains", dry);
             ReadDomains("dtConfinedInterfaceDomains", dry);
             ReadDomains("dtUnconfinedInterfaceDomains", dry);
+            if (m.Domains.Count == 0) throw new InputException("The model has no domains");
             var lines = ReadLines();
             Outlines(lines);
             foreach (Domain d in m.Domains)
