@@ -19,7 +19,7 @@ namespace Anaqsim
         public List<HydrographPoint> HydrographPts = new List<HydrographPoint>();
         public List<LineConditionsTransient> LineCondTrans = new List<LineConditionsTransient>();
 
-        static IEnumerable<InputRow> InputRows(DataSet ds, string table) =>
+        internal static IEnumerable<InputRow> InputRows(DataSet ds, string table) =>
             ds.Tables[table].Rows.Cast<DataRow>().Where(r => r.RowState != DataRowState.Deleted).Select(r => new InputRow(r));
 
         /// <summary>True for a row whose Show box is ticked, or for any row of a table without one.</summary>

@@ -47,12 +47,6 @@ namespace Anaqsim
             internal double R => Modeled - Spec;
         }
 
-        static double QnAt(Probe p, int step, Complex n)
-        {
-            Complex q = p.Discharge(step);
-            return q.Real * n.Real + q.Imaginary * n.Imaginary;
-        }
-
         /// <summary>
         /// Checks the conditions of the last solved step: line boundaries and wells (lines true),
         /// area sinks against the extraction from heads (areas true). With p the residuals go to
@@ -85,23 +79,23 @@ namespace Anaqsim
                     switch (b)
                     {
                         case BCLinesinkHspec l: Add(Piece(i) + " head", e.Mid, l.Head(i, per), h, HeadTolerance, true); break;
-                        case BCLineQnspec l: Add(Piece(i) + " normal flux", e.Mid, LineBoundary.Along(l.QStart, l.QEnd, f, per), QnAt(b.Control[i], s, l.Outward(i)), QnTolerance, false); break;
+                        case BCLineQnspec l: Add(Piece(i) + " normal flux", e.Mid, LineBoundary.Along(l.QStart, l.QEnd, f, per), b.Control[i].Qn(s, l.Outward(i)), QnTolerance, false); break;
                         case BCLine3rdType l:
                             double flux3 = LineBoundary.Along(l.CStart, l.CEnd, f, per) * (h - LineBoundary.Along(l.HStart, l.HEnd, f, per));
-                            if (b.External) Add(Piece(i) + " normal flux", e.Mid, flux3, QnAt(b.Control[i], s, -LineBoundary.SideOf(e, b.Domain) * e.Normal), QnTolerance, false);
+                            if (b.External) Add(Piece(i) + " normal flux", e.Mid, flux3, b.Control[i].Qn(s, -LineBoundary.SideOf(e, b.Domain) * e.Normal), QnTolerance, false);
                             else Add(Piece(i) + " discharge/length", e.Mid, flux3, perLength, QTolerance, false);
                             break;
                         case BCLineRiver l: Add(Piece(i) + " discharge/length", e.Mid, RiverFlux(l, f, per, h), perLength, QTolerance, false); break;
                         case BCLineDrain l: Add(Piece(i) + " discharge/length", e.Mid, DrainFlux(l, f, per, h), perLength, QTolerance, false); break;
                         case BCLineLeakyBarrier l:
-                            Add(Piece(i) + " flux across", e.Mid, LineBoundary.Along(l.CStart, l.CEnd, f, per) * (l.Left[i].Head(s) - l.Right[i].Head(s)), QnAt(b.Control[i], s, e.Normal), QnTolerance, false);
+                            Add(Piece(i) + " flux across", e.Mid, LineBoundary.Along(l.CStart, l.CEnd, f, per) * (l.Left[i].Head(s) - l.Right[i].Head(s)), b.Control[i].Qn(s, e.Normal), QnTolerance, false);
                             break;
                         case BCLineHeter l:
                             foreach (BCLineHeter.Pair pr in l.Pairs)
                             {
                                 string side = " (" + pr.Left.Label + " | " + pr.Right.Label + ")";
                                 Add(Piece(i) + " head" + side, e.Mid, pr.RightProbes[i].Head(s), pr.LeftProbes[i].Head(s), HeadTolerance, true);
-                                Add(Piece(i) + " normal flux" + side, e.Mid, QnAt(pr.RightProbes[i], s, pr.LeftPieces[i].Normal), QnAt(pr.LeftProbes[i], s, pr.LeftPieces[i].Normal), QnTolerance, false);
+                                Add(Piece(i) + " normal flux" + side, e.Mid, pr.RightProbes[i].Qn(s, pr.LeftPieces[i].Normal), pr.LeftProbes[i].Qn(s, pr.LeftPieces[i].Normal), QnTolerance, false);
                             }
                             break;
                     }
@@ -215,27 +209,27 @@ namespace Anaqsim
                     case BCLineQnspec l:
                         y = "Normal discharge";
                         sv = LineBoundary.Along(l.QStart, l.QEnd, f, per);
-                        mv = QnAt(pr, s, l.Outward(seg));
+                        mv = pr.Qn(s, l.Outward(seg));
                         break;
                     case BCLine3rdType l:
                         y = b.External ? "Normal discharge" : y;
                         sv = LineBoundary.Along(l.CStart, l.CEnd, f, per) * (h - LineBoundary.Along(l.HStart, l.HEnd, f, per));
-                        mv = b.External ? QnAt(pr, s, -inward) : e.PerLength(s);
+                        mv = b.External ? pr.Qn(s, -inward) : e.PerLength(s);
                         break;
                     case BCLineRiver l: sv = RiverFlux(l, f, per, h); mv = e.PerLength(s); break;
                     case BCLineDrain l: sv = DrainFlux(l, f, per, h); mv = e.PerLength(s); break;
                     case BCLineLeakyBarrier l:
                         y = "Discharge across (to the right)";
                         sv = LineBoundary.Along(l.CStart, l.CEnd, f, per) * (new Probe(b.Domain, z - off * e.Normal).Head(s) - new Probe(b.Domain, z + off * e.Normal).Head(s));
-                        mv = QnAt(pr, s, e.Normal);
+                        mv = pr.Qn(s, e.Normal);
                         break;
                     default:
                         var pairs = ((BCLineHeter)b).Pairs;
                         for (int i = 0; i < pairs.Count; i++)
                         {
                             Probe left = new Probe(pairs[i].Left, z - off * e.Normal), right = new Probe(pairs[i].Right, z + off * e.Normal);
-                            list[2 * i].XY.Add(new[] { x, kind == "InterDomain" ? left.Head(s) : QnAt(left, s, e.Normal) });
-                            list[2 * i + 1].XY.Add(new[] { x, kind == "InterDomain" ? right.Head(s) : QnAt(right, s, e.Normal) });
+                            list[2 * i].XY.Add(new[] { x, kind == "InterDomain" ? left.Head(s) : left.Qn(s, e.Normal) });
+                            list[2 * i + 1].XY.Add(new[] { x, kind == "InterDomain" ? right.Head(s) : right.Qn(s, e.Normal) });
                         }
                         y = kind == "InterDomain" ? "Head" : "Normal discharge (to the right)";
                         continue;

@@ -88,8 +88,7 @@ namespace Anaqsim
             {
                 for (int i = 0; i < GaussX.Length; i++)
                 {
-                    Complex dis = new Probe(d, a + h * (p + 0.5 + 0.5 * GaussX[i])).Discharge(step);
-                    q += GaussW[i] * (dis.Real * n.Real + dis.Imaginary * n.Imaginary);
+                    q += GaussW[i] * new Probe(d, a + h * (p + 0.5 + 0.5 * GaussX[i])).Qn(step, n);
                 }
             }
             return q * len / parts / 2;

@@ -26,7 +26,7 @@ namespace Anaqsim
 
         IEnumerable<InputRow> Rows(string table)
         {
-            return ds.Tables[table].Rows.Cast<DataRow>().Where(r => r.RowState != DataRowState.Deleted).Select(r => new InputRow(r));
+            return Model.InputRows(ds, table);
         }
 
         Domain DomainNamed(InputRow r, string name)

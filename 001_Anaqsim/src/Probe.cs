@@ -54,11 +54,12 @@ namespace Anaqsim
             return D.DischargeToMap(sum);
         }
 
+        /// <summary>Discharge in a step across a unit normal n on the map.</summary>
+        internal double Qn(int step, Complex n) => Across(Discharge(step), n);
+
         /// <summary>Discharge of element i at unit strength across a unit normal n on the map.</summary>
-        internal double UnitQn(int i, Complex n)
-        {
-            Complex q = D.DischargeToMap(UnitW[i]);
-            return q.Real * n.Real + q.Imaginary * n.Imaginary;
-        }
+        internal double UnitQn(int i, Complex n) => Across(D.DischargeToMap(UnitW[i]), n);
+
+        static double Across(Complex q, Complex n) => q.Real * n.Real + q.Imaginary * n.Imaginary;
     }
 }
