@@ -147,7 +147,7 @@ public class EngineReportTests
             .Add("dtCalibrateHeads", "Label", "A", "Level", 1, "X,Y", "20, 50", "Time", "0", "Observed_Head", "9.5", "Show", true)
             .Add("dtCalibrateHeads", "Label", "B", "Level", 1, "X,Y", "80, 50", "Time", "0", "Observed_Head", "5.5", "Show", false)
             .Add("dtCalibrateHeadDifferences", "Label", "A-B", "Label1", "A", "Label2", "B", "Observed_Difference", "2.5")
-            .Add("dtCalibrateVelocities", "Label", "V", "Level", 1, "X,Y", "50, 50", "Velocity", "1", "Velocity_direction", "10", "Show", true)
+            .Add("dtCalibrateVelocities", "Label", "V", "Level", 1, "X,Y", "50, 50", "Time", "0", "Velocity", "1", "Velocity_direction", "10", "Show", true)
             .Add("dtCalibrateInternalLineQs", "Label", "inflow", "Line_Label", "left", "Observed_Discharge", "-240");
         Model m = ds.Solve();
         m.ReadCalibration(ds);

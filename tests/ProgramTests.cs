@@ -45,6 +45,40 @@ public class ProgramTests
     }
 
     [Fact]
+    public void AFileThatCantBeReadLeavesTheOpenModel()
+    {
+        Program p = WithModel();
+        string file = Path.GetTempFileName();
+        try
+        {
+            File.WriteAllText(file, "not a model");
+            Assert.Throws<System.Xml.XmlException>(() => InputTables.Read(p.dsModelInput, file));
+            File.WriteAllText(file, "<AnAqSimModel><dtHydrographs><Label>H</Label><Level>one</Level></dtHydrographs></AnAqSimModel>");
+            Assert.Throws<FormatException>(() => InputTables.Read(p.dsModelInput, file));
+            Assert.Empty(p.dtHydrographs.Rows);
+            Assert.True(p.LoadModelInput());
+            Assert.Single(Model.It.BCSWellQ);
+        }
+        finally
+        {
+            File.Delete(file);
+        }
+    }
+
+    [Fact]
+    public void CalibrationRowsReadAsMakePlotReadsThem()
+    {
+        Program p = WithModel();
+        p.dsModelInput.Add("dtCalibrateHeads", "Label", "A", "Level", 1, "X,Y", "20, 50", "Observed_Head", "9.5");
+        Assert.Equal(false, p.dtCalibrateHeads.Rows[0]["Show"]);
+        string log = "";
+        p.LogSink = s => log += s;
+        Assert.True(p.LoadModelInput());
+        Assert.False(p.LoadCalibrationInput());
+        Assert.Equal("Input error: dtCalibrateHeads 'A': Time '' is not a number\n", log);
+    }
+
+    [Fact]
     public void SavedSolutionLoadsBackIntoTheSameInputOnly()
     {
         Program p = WithModel();
@@ -82,20 +116,24 @@ public class ProgramTests
     }
 
     [Fact]
-    public void AutomatedRunWritesTheRunLogToTheOutputFile()
+    public void AutomatedRunWritesTheRunLogAndItsReportsToTheOutputFile()
     {
         string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
         Directory.CreateDirectory(dir);
         try
         {
-            File.WriteAllText(Path.Combine(dir, "control.txt"), "results.txt\n");
+            File.WriteAllText(Path.Combine(dir, "control.txt"), "results.txt\nDrawdownHydrographs\n");
             Program p = WithModel();
+            p.dtTimeSteps.Rows.Clear();
+            p.dtWellQspec.Rows[0]["Discharge"] = "20";
+            Assert.True(p.LoadModelInput() && Model.It.Solve(null, null));
             Assert.False(p.OutputControlSetup(Path.Combine(dir, "missing.txt")));
             Assert.True(p.OutputControlSetup(Path.Combine(dir, "control.txt")));
             p.AutomatedRun = true;
-            p.RunLogAddLine("solved");
+            p.dtWellQspec.Rows[0]["Domain"] = "E";
+            Assert.False(p.LoadModelToSolve());
             p.outputfile.Close();
-            Assert.Equal("solved\n", File.ReadAllText(Path.Combine(dir, "results.txt")));
+            Assert.Equal("Input error: dtWellQspec 'W': unknown domain 'E'\nModel is steady, not transient: Could not create Drawdown Hydrographs\n", File.ReadAllText(Path.Combine(dir, "results.txt")));
         }
         finally
         {

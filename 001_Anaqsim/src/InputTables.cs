@@ -8,7 +8,7 @@ namespace Anaqsim
     /// The model-input tables: names, columns and column types of every table the data grid
     /// shows, built the same way for the program and for the engine's readers. Numbers are kept
     /// as text, as typed (a cell may hold a comma list with one value per stress period, or forms
-    /// such as "=K1*2"); ":b" marks a check-box column and ":i" a whole-number column.
+    /// such as "=K1*2"); ":b" marks a check-box column (unticked until set) and ":i" a whole-number column.
     /// </summary>
     public static class InputTables
     {
@@ -104,7 +104,7 @@ namespace Anaqsim
                 {
                     string[] nt = spec[i].Split(':');
                     Type type = nt.Length == 1 ? typeof(string) : nt[1] == "b" ? typeof(bool) : typeof(int);
-                    dt.Columns.Add(nt[0], type);
+                    dt.Columns.Add(nt[0], type).DefaultValue = type == typeof(bool) ? (object)false : DBNull.Value;
                 }
             }
             SetSingleRows(ds);
@@ -117,11 +117,13 @@ namespace Anaqsim
             ds.WriteXml(file, XmlWriteMode.WriteSchema);
         }
 
-        /// <summary>Replaces the tables' rows with those of an .anaq file; columns the file lacks stay blank.</summary>
+        /// <summary>Replaces the tables' rows with those of an .anaq file; columns the file lacks stay blank. A file that can't be read throws and leaves the tables as they were.</summary>
         public static void Read(DataSet ds, string file)
         {
+            DataSet read = ds.Clone();
+            read.ReadXml(file, XmlReadMode.IgnoreSchema);
             ds.Clear();
-            ds.ReadXml(file, XmlReadMode.IgnoreSchema);
+            ds.Merge(read);
             SetSingleRows(ds);
         }
 

@@ -27,14 +27,14 @@ namespace Anaqsim
             var heads = new List<HeadCalibrationPoint>();
             var velocities = new List<VelocityCalibrationPoint>();
             var others = new List<CalibrationTarget>();
-            foreach (InputRow r in InputRows(ds, "dtCalibrateHeads")) heads.Add(new HeadCalibrationPoint(this, r.Label, r.Real("Time", 0), r.Real("Observed_Head"), r.Flag("Show"), SpotOf(r)));
+            foreach (InputRow r in InputRows(ds, "dtCalibrateHeads")) heads.Add(new HeadCalibrationPoint(this, r.Label, r.Real("Time"), r.Real("Observed_Head"), r.Flag("Show"), SpotOf(r)));
             foreach (InputRow r in InputRows(ds, "dtCalibrateHeadDifferences"))
             {
                 HeadCalibrationPoint a = HeadTarget(heads, r, "Label1"), b = HeadTarget(heads, r, "Label2");
                 others.Add(new CalibrationTarget(this, "Head difference", r.Label, r.Real("Time", 0), r.Real("Observed_Difference"), true, k => HeadAt(a.Sp, k) - HeadAt(b.Sp, k)));
             }
             foreach (InputRow r in InputRows(ds, "dtCalibrateVelocities"))
-                velocities.Add(new VelocityCalibrationPoint(this, r.Label, r.Real("Time", 0), r.Real("Velocity"), r.Real("Velocity_direction", 0), r.Flag("Show"), SpotOf(r, true)));
+                velocities.Add(new VelocityCalibrationPoint(this, r.Label, r.Real("Time"), r.Real("Velocity"), r.Real("Velocity_direction", 0), r.Flag("Show"), SpotOf(r, true)));
             foreach (InputRow r in InputRows(ds, "dtCalibrateWellQs"))
             {
                 string name = r.Text("Well Label");

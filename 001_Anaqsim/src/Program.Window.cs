@@ -36,7 +36,7 @@ namespace Anaqsim
             {
                 InputTables.Read(dsModelInput, file);
             }
-            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is System.Xml.XmlException || e is ArgumentException)
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is System.Xml.XmlException || e is ArgumentException || e is FormatException)
             {
                 RunLogAddLine("Error opening " + file + ": " + e.Message);
                 return;
@@ -48,13 +48,14 @@ namespace Anaqsim
             LoadModelInput();
         }
 
-        /// <summary>Loads the model from the tables and solves every step in the background; the menus come back when it ends.</summary>
+        /// <summary>Loads the model from the tables and solves every step in the background; the menus come back when it ends, and an automated run then ends too.</summary>
         public void Solve()
         {
             RunLogAddLine("Solve started " + DateTime.Now);
-            if (BWorker.IsBusy || !LoadModelInput())
+            if (BWorker.IsBusy || !LoadModelToSolve())
             {
                 Window.SolveMenuEnable(true);
+                if (AutomatedRun) Window.Close();
                 return;
             }
             BWorker.RunWorkerAsync(Model.It);

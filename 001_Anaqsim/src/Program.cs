@@ -83,6 +83,14 @@ namespace Anaqsim
             return Read(() => Model.It = Model.FromTables(dsModelInput));
         }
 
+        /// <summary>Loads the model to solve it; on an input error an automated run writes its reports now, as after a solve, and then ends.</summary>
+        internal bool LoadModelToSolve()
+        {
+            if (LoadModelInput()) return true;
+            if (AutomatedRun) WriteRequestedReports();
+            return false;
+        }
+
         /// <summary>Reads the check settings into the solved model; false, with the reason in the run log, when there is no solution or a setting is bad.</summary>
         public bool LoadCheckInfo()
         {
@@ -186,7 +194,7 @@ namespace Anaqsim
                     case "CheckRiverLinesinkQ": RunLogAddLine(m.CheckRiverLinesinkQ(true, "log", null)); break;
                     case "DischargesAcrossExternalBoundaries": RunLogAddLine(m.DischargesAcrossExternalBoundaries("log", null)); break;
                     case "HeadHydrographs": RunLogAddLine(m.HeadHydrographs("log", null, false)); break;
-                    case "DrawdownHydrographs": RunLogAddLine(m.HeadHydrographs("log", null, true)); break;
+                    case "DrawdownHydrographs": RunLogAddLine(m.Steady ? "Model is steady, not transient: Could not create Drawdown Hydrographs" : m.HeadHydrographs("log", null, true)); break;
                     case "WriteLeakagePolygonAreas": RunLogAddLine(m.WriteLeakagePolygonAreas(this, "log", null)); break;
                     case "CalibrationText": if (LoadCalibrationInput()) RunLogAddLine(m.CalibrationText(false)); break;
                     default: RunLogAddLine("Output control: unknown report '" + name + "'"); break;

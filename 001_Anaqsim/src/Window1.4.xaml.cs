@@ -448,10 +448,7 @@ namespace Anaqsim
                     CheckFileExists = false,
                     OverwritePrompt = true
                 };
-                saveDia.ShowDialog();
-                // The save runs even if the save dialog was cancelled, passing whatever FileName
-                // the dialog holds then.
-                if (Model.It.SaveInitialHeads(openDia.FileName, saveDia.FileName))
+                if (saveDia.ShowDialog() == true && Model.It.SaveInitialHeads(openDia.FileName, saveDia.FileName))
                 {
                     setLogView();
                     program.RunLogAddLine("Initial transient heads have been saved to " + saveDia.FileName + "\n");

@@ -171,12 +171,12 @@ namespace Anaqsim {
 					case "Storativity":	// for layer
 						// A leading "Ss:" is stripped before parsing. "Ss:1e-5" is read as 1e-5
 						// and must still be positive.
+						input = "value must be a positive real number";
 						if(textbox.Text.StartsWith("Ss:")) {
 							x = Convert.ToDouble(textbox.Text.Substring(3, textbox.Text.Length - 3), CultureInfo.InvariantCulture);
 						} else {
 							x = Convert.ToDouble(textbox.Text, CultureInfo.InvariantCulture);
 						}
-						input = "value must be a positive real number";
 						if(x <= 0) {
 							throw new SystemException();
 						}
@@ -373,12 +373,11 @@ namespace Anaqsim {
 								Array.Resize(ref ClipCells, dataGrid.Columns.Count);
 							}
 						}
-						// Rows.Add converts each string to its column type, which can throw. Only
-						// FormatException is caught below.
+						// Rows.Add converts each string to its column type, which can throw.
 						program.dtcurrent.Rows.Add(ClipCells);
 					}
 				}
-			} catch(FormatException) {
+			} catch(Exception ex) when (ex is FormatException || ex is ArgumentException) {
 				System.Windows.MessageBox.Show("Error in pasting the data from the clipboard.");
 			}
 		}

@@ -378,6 +378,9 @@ namespace Anaqsim
                 case "Domains_right": case "Capture_wells": case "Capture_lines": case "Wells_Selected": case "LineBoundaries_Selected": 
                     e.Column = ButtonColumn("Select", header);
                     break;
+                default: // a binding path reads "/" as a separator, so such a column binds by indexer
+                    if (e.PropertyName.Contains("/")) ((DataGridBoundColumn)e.Column).Binding = new Binding("[" + e.PropertyName + "]");
+                    break;
             }
             // WPF reads a single underscore in a header as an access-key marker and hides it.
             // Doubling it shows a literal underscore, for example "Top_level" is displayed as
