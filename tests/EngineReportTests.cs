@@ -99,8 +99,24 @@ public class EngineReportTests
         List<string[]> csv = Csv(f => m.DischargesAcrossExternalBoundaries("csv", f));
         Assert.Equal(new[] { "Time", "ring", "Total" }, csv[0]);
         Assert.Equal(outflow, D(csv[1][2]), Math.Abs(outflow) * 0.005);
-        BCLinesinkHspec ring = m.BCLH[0];
-        Assert.Equal(ring.TotalQ(0), m.QbetweenPolyline(ring.ExternalQBPolylinePts(ring.Linesink, true), 0), Math.Abs(outflow) * 0.005);
+    }
+
+    [Fact]
+    public void ChartOfDischargeAcrossAnExternalLineGivesTheLogsValueInEitherDirection()
+    {
+        object[] inflow = { "External", true, "Normal_flux_start", "-0.05", "Normal_flux_end", "-0.05" };
+        Model m = TestModel.New().Domain("D", 10, 0, 5).Add("dtWellQspec", "Label", "W", "Domain", "D", "X,Y", "40, 60", "Radius", "0.3", "Discharge", "20")
+            .Line("dtLineHspec", "D", "west, clockwise", new double[] { 0, 0, 0, 100 }, Fine("External", true, "h_start", 10.0, "h_end", 10.0))
+            .Line("dtLineHspec", "D", "north", new double[] { 100, 100, 0, 100 }, Fine("External", true, "h_start", 8.0, "h_end", 8.0))
+            .Line("dtLineQnspec", "D", "east", new double[] { 100, 0, 100, 100 }, Fine(inflow))
+            .Line("dtLineQnspec", "D", "south, clockwise", new double[] { 100, 0, 0, 0 }, Fine(inflow)).Solve();
+        foreach (LineBoundary bc in m.BCLH.Cast<LineBoundary>().Concat(m.BCLQn))
+        {
+            // As the Graph External Boundary Discharge handler finds the inside and the chart's points.
+            DoubleComplex img = (bc.Linesink[0].Sp1.Z + bc.Linesink[0].Sp2.Z) / 2.0 - bc.Linesink[0].N * bc.Linesink[0].L / 1000.0;
+            double charted = m.QbetweenPolyline(bc.ExternalQBPolylinePts(bc.Linesink, bc.Domain.Inside(img.Real, img.Imag, bc.Domain.Level)), 0);
+            Assert.Equal(bc.TotalQ(0), charted, Math.Abs(bc.TotalQ(0)) * 0.005);
+        }
     }
 
     [Fact]

@@ -93,7 +93,8 @@ namespace Anaqsim
 
         /// <summary>
         /// The line's vertices stepped back a thousandth of the piece length to the left (inside
-        /// true) or to the right, as spots of the line's domain, for Model.QbetweenPolyline.
+        /// true) or to the right, as spots of the line's domain, for Model.QbetweenPolyline; those
+        /// to the right run backwards, so that flow to their right is always flow out of the domain.
         /// </summary>
         public Spot[] ExternalQBPolylinePts(List<LineElement> lines, bool inside)
         {
@@ -105,6 +106,7 @@ namespace Anaqsim
                 Complex z = (i < lines.Count ? e.Sp1.C : e.Sp2.C) + side * e.L / 1000 * e.Normal;
                 pts.Add(new Spot(Domain, new DoubleComplex(z.Real, z.Imaginary), true, true));
             }
+            if (!inside) pts.Reverse();
             return pts.ToArray();
         }
 

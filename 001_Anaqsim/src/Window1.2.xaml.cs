@@ -109,10 +109,8 @@ namespace Anaqsim
         {
             vdScrollableControl1.BaseControl.ActiveDocument.ActiveLayer = vdScrollableControl1.BaseControl.ActiveDocument.Layers.FindName(@"AnAqSim Annotation"); //put annotations on correct layer
             // This is an old-school VectorDraw dialog for multi-line text that is still valuable because it can do super-scripting and subscripting.
-            vdScrollableControl1.BaseControl.ActiveDocument.CommandAction.CmdText(null, null, null);
-            // This relies on the text command having appended its entity last; if the command was
-            // cancelled, the last entity is some other figure and the cast yields null, so nothing
-            // is resized.
+            // A cancelled command changes nothing; otherwise the text command has appended its entity last.
+            if (!vdScrollableControl1.BaseControl.ActiveDocument.CommandAction.CmdText(null, null, null)) return;
             vdText SelectedText = vdScrollableControl1.BaseControl.ActiveDocument.ActiveLayOut.Entities[vdScrollableControl1.BaseControl.ActiveDocument.ActiveLayOut.Entities.Count - 1] as vdText;
             if (SelectedText != null)
             {

@@ -699,10 +699,10 @@ namespace Anaqsim {
 				writer.WriteLine(contourGrid.Ymin.ToString(CultureInfo.InvariantCulture) + " " + contourGrid.Ymax.ToString(CultureInfo.InvariantCulture));
 				writer.WriteLine(contourGrid.MinValue.ToString(CultureInfo.InvariantCulture) + " " + contourGrid.MaxValue.ToString(CultureInfo.InvariantCulture));
 				// Values are written one per line, with x varying fastest inside each y row,
-				// starting at Ymin.
+				// starting at Ymin; a node with no value gets Surfer's blank, 1.70141e38.
 				for(int j = 0; j < contourGrid.Ny; j++) {
 					for(int i = 0; i < contourGrid.Nx; i++) {
-						writer.WriteLine(contourGrid.RA[i, j].ToString(CultureInfo.InvariantCulture));
+						writer.WriteLine((double.IsNaN(contourGrid.RA[i, j]) ? 1.70141e38 : contourGrid.RA[i, j]).ToString(CultureInfo.InvariantCulture));
 					}
 				}
 				writer.Close();
@@ -876,10 +876,9 @@ namespace Anaqsim {
 				{
 					DoubleComplex CentImg = (bc.LineEl[0].Sp1.Z + bc.LineEl[0].Sp2.Z) / 2.0
 						- bc.LineEl[0].N * bc.LineEl[0].L / 1000.0;	// image point
+					bool InDomLevel = bc.Domain.Inside(CentImg.Real, CentImg.Imag, bc.Domain.Level);
 
-					// Unlike the head-specified case, the inside flag is passed as true rather
-					// than tested with the image point.
-					Spot[] InnerPts = bc.ExternalQBPolylinePts(bc.LineEl, true);	// step back distance done there
+					Spot[] InnerPts = bc.ExternalQBPolylinePts(bc.LineEl, InDomLevel);	// step back distance done there
 
 					double[] dischAcrossEachStep = new double[Model.It.MaxSolveTimeStep + 1];
 					Parallel.For(0, Model.It.MaxSolveTimeStep + 1, (j) =>
@@ -902,8 +901,9 @@ namespace Anaqsim {
 				{
 					DoubleComplex CentImg = (bc.Linesink[0].Sp1.Z + bc.Linesink[0].Sp2.Z) / 2.0
 						- bc.Linesink[0].N * bc.Linesink[0].L / 1000.0;	// image point
+					bool InDomLevel = bc.Domain.Inside(CentImg.Real, CentImg.Imag, bc.Domain.Level);
 
-					Spot[] InnerPts = bc.ExternalQBPolylinePts(bc.Linesink, true);	// step back distance done there
+					Spot[] InnerPts = bc.ExternalQBPolylinePts(bc.Linesink, InDomLevel);	// step back distance done there
 					double[] dischAcrossEachStep = new double[Model.It.MaxSolveTimeStep + 1];
 					Parallel.For(0, Model.It.MaxSolveTimeStep + 1, (j) =>
 					{
