@@ -28,13 +28,16 @@ public class EngineTransientTests
         return w;
     }
 
-    [Fact]
-    public void WellDrawdownFollowsTheis()
+    /// <summary>Storage is balanced over the whole domain also where only the rings near the well have basis points.</summary>
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void WellDrawdownFollowsTheis(bool domainGrid)
     {
         DataSet ds = Confined(5000)
-            .Add("dtAreaVarDom", "Label", "S", "Domain", "D", "Spacing", "1000")
             .Add("dtWellBasisPoints", "Label", "near", "Well_Labels", "W", "Radius", "600", "Spacing", "100")
             .Add("dtTimeSteps", "Period_length", "1", "Steps_in_period", 10, "Step_multiplier", "1.5");
+        if (domainGrid) ds.Add("dtAreaVarDom", "Label", "S", "Domain", "D", "Spacing", "1000");
         Model m = ds.Solve();
         Assert.False(m.Steady);
         int last = m.NTimeStepsTotal - 1;
@@ -72,6 +75,18 @@ public class EngineTransientTests
             Assert.Equal(m.Extraction(sp), m.Extraction2(sp, 0), 9);
         }
         Assert.True(m.Domains[0].Samples.Count > 10);
+    }
+
+    [Fact]
+    public void AreaSinkByPolygonRechargesOnlyInsideIt()
+    {
+        // Recharge N = 0.001 on a disc a = 300 of an island R = 1000 with head 20 around it; T = 50.
+        Model m = TestModel.New().Domain("D", 10, 0, 5).Line("dtLineHspec", "D", "ring", TestModel.Ring(1000), "External", true, "h_start", "20", "h_end", "20")
+            .Add("dtSVASSurfaces", "Label", "N", "Surface_data_points", "0, 0, 0.001\n100, 0, 0.001\n0, 100, 0.001")
+            .Add("dtAreaVarPoly", "Label", "disc", "Domain", "D", "Spacing", "100", "Top_surface", "N", "Coordinates", TestModel.Coords(TestModel.Ring(300))).Solve();
+        double rise = 0.001 * 300 * 300 / (2 * 50);
+        Assert.Equal(20 + rise / 2 + rise * Math.Log(1000 / 300.0), m.At(0, 1).Head, 0.1);
+        foreach (double r in new[] { 600.0, 900 }) Assert.Equal(20 + rise * Math.Log(1000 / r), m.At(r, 1).Head, 0.1);
     }
 
     [Fact]

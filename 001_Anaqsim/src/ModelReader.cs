@@ -355,7 +355,7 @@ namespace Anaqsim
                 if (m.BCASUgiv.Any(g => g.Domain == d)) continue;
                 d.Uniform = new AreaElement(d, 0, 2, steps) { Unknown = -2 };
                 d.Elements.Add(d.Uniform);
-                List<Complex> b = basis.TryGetValue(d, out var list) && list.Count > 0 ? list : null;
+                List<Complex> b = basis.TryGetValue(d, out var list) && list.Count > 0 ? list.Concat(uncovered[d]).ToList() : null;
                 List<Complex> pts = b ?? SamplePoints(d);
                 foreach (Complex z in b ?? new List<Complex>())
                 {
@@ -368,11 +368,14 @@ namespace Anaqsim
         }
 
         readonly Dictionary<Domain, List<Complex>> basis = new Dictionary<Domain, List<Complex>>();
+        /// <summary>A domain's sample points (10 by 10) farther than a spacing from its basis points: basis points too, where the domain's own conditions and storage are balanced.</summary>
+        readonly Dictionary<Domain, List<Complex>> uncovered = new Dictionary<Domain, List<Complex>>();
 
         /// <summary>
         /// Spatially variable area sinks: their surfaces, and basis points on a grid of the given
-        /// spacing over a domain or inside a polygon, and on rings around listed wells (radius
-        /// spacing, 2 spacing, ... up to the given radius, points about a spacing apart).
+        /// spacing over a domain or inside a polygon (and a spacing around it), and on rings around
+        /// listed wells (radius spacing, 2 spacing, ... up to the given radius, points about a
+        /// spacing apart). A point within half its spacing of an earlier one is left out.
         /// </summary>
         void ReadSvas()
         {
@@ -393,7 +396,10 @@ namespace Anaqsim
                 Domain d = DomainNamed(r, r.Text("Domain"));
                 var p = new SVASPolygon { Label = r.Label, Domain = d, Polygon = r.Coordinates(), Top = Surface(r, "Top_surface"), Bottom = Surface(r, "Bottom_surface") };
                 m.SvasPolygon.Add(p);
-                AddBasis(r, d, GridPoints(r, p.Polygon, z => Domain.InLoop(p.Polygon, z)));
+                // The grid goes on a spacing beyond the polygon, whose points there hold the extraction to the domain's own conditions.
+                double s = r.Real("Spacing");
+                AddBasis(r, d, GridPoints(r, p.Polygon.SelectMany(z => new[] { z - new Complex(s, s), z + new Complex(s, s) }),
+                    z => Domain.InLoop(p.Polygon, z) || p.Polygon.Zip(p.Polygon.Skip(1), (a, b) => LineBoundary.DistanceToSegment(z, a, b)).Min() < s));
             }
             foreach (InputRow r in Rows("dtWellBasisPoints"))
             {
@@ -443,22 +449,28 @@ namespace Anaqsim
 
         void AddBasis(InputRow r, Domain d, List<Complex> pts)
         {
-            if (!basis.ContainsKey(d)) basis[d] = new List<Complex>();
-            basis[d].AddRange(pts.Where(d.InOutline));
+            if (!basis.ContainsKey(d))
+            {
+                basis[d] = new List<Complex>();
+                uncovered[d] = SamplePoints(d, 10);
+            }
+            double s = r.Real("Spacing");
+            basis[d].AddRange(pts.Where(z => d.InOutline(z) && basis[d].All(b => (b - z).Magnitude >= s / 2)).ToList());
+            uncovered[d].RemoveAll(z => basis[d].Any(b => (b - z).Magnitude < s));
             if (basis[d].Count > 3000) throw r.Error("gives domain '" + d.Label + "' " + basis[d].Count + " basis points; at most 3000 (a larger spacing is needed)");
         }
 
-        /// <summary>Up to 16 points inside the domain on a 4 by 4 grid over its extent, where a uniform area sink is balanced.</summary>
-        static List<Complex> SamplePoints(Domain d)
+        /// <summary>Up to n * n points inside the domain on an n by n grid over its extent, where a uniform area sink is balanced (4 by 4).</summary>
+        static List<Complex> SamplePoints(Domain d, int n = 4)
         {
             var all = d.Loops.SelectMany(l => l).ToList();
             double x0 = all.Min(z => z.Real), x1 = all.Max(z => z.Real), y0 = all.Min(z => z.Imaginary), y1 = all.Max(z => z.Imaginary);
             var pts = new List<Complex>();
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < n; i++)
             {
-                for (int j = 0; j < 4; j++)
+                for (int j = 0; j < n; j++)
                 {
-                    var z = new Complex(x0 + (i + 0.5) * (x1 - x0) / 4, y0 + (j + 0.5) * (y1 - y0) / 4);
+                    var z = new Complex(x0 + (i + 0.5) * (x1 - x0) / n, y0 + (j + 0.5) * (y1 - y0) / n);
                     if (d.InOutline(z)) pts.Add(z);
                 }
             }
