@@ -83,10 +83,10 @@ public class EngineTransientTests
         // Recharge N = 0.001 on a disc a = 300 of an island R = 1000 with head 20 around it; T = 50.
         Model m = TestModel.New().Domain("D", 10, 0, 5).Line("dtLineHspec", "D", "ring", TestModel.Ring(1000), "External", true, "h_start", "20", "h_end", "20")
             .Add("dtSVASSurfaces", "Label", "N", "Surface_data_points", "0, 0, 0.001\n100, 0, 0.001\n0, 100, 0.001")
-            .Add("dtAreaVarPoly", "Label", "disc", "Domain", "D", "Spacing", "100", "Top_surface", "N", "Coordinates", TestModel.Coords(TestModel.Ring(300))).Solve();
+            .Add("dtAreaVarPoly", "Label", "disc", "Domain", "D", "Spacing", "50", "Top_surface", "N", "Coordinates", TestModel.Coords(TestModel.Ring(300))).Solve();
         double rise = 0.001 * 300 * 300 / (2 * 50);
-        Assert.Equal(20 + rise / 2 + rise * Math.Log(1000 / 300.0), m.At(0, 1).Head, 0.1);
-        foreach (double r in new[] { 600.0, 900 }) Assert.Equal(20 + rise * Math.Log(1000 / r), m.At(r, 1).Head, 0.1);
+        Assert.Equal(20 + rise / 2 + rise * Math.Log(1000 / 300.0), m.At(0, 1).Head, 0.03);
+        foreach (double r in new[] { 600.0, 900 }) Assert.Equal(20 + rise * Math.Log(1000 / r), m.At(r, 1).Head, 0.03);
     }
 
     [Fact]

@@ -373,9 +373,9 @@ namespace Anaqsim
 
         /// <summary>
         /// Spatially variable area sinks: their surfaces, and basis points on a grid of the given
-        /// spacing over a domain or inside a polygon (and a spacing around it), and on rings around
-        /// listed wells (radius spacing, 2 spacing, ... up to the given radius, points about a
-        /// spacing apart). A point within half its spacing of an earlier one is left out.
+        /// spacing over a domain or inside a polygon (and a band around it as wide as the domain's
+        /// own points are apart), and on rings around listed wells (radius spacing, 2 spacing, ...
+        /// up to the given radius, points about a spacing apart). A point within half its spacing of an earlier one is left out.
         /// </summary>
         void ReadSvas()
         {
@@ -396,8 +396,10 @@ namespace Anaqsim
                 Domain d = DomainNamed(r, r.Text("Domain"));
                 var p = new SVASPolygon { Label = r.Label, Domain = d, Polygon = r.Coordinates(), Top = Surface(r, "Top_surface"), Bottom = Surface(r, "Bottom_surface") };
                 m.SvasPolygon.Add(p);
-                // The grid goes on a spacing beyond the polygon, whose points there hold the extraction to the domain's own conditions.
-                double s = r.Real("Spacing");
+                // The grid goes on beyond the polygon as far as the domain's own points are apart (its extent over 10), and at least a spacing;
+                // its points there hold the extraction to the domain's own conditions.
+                var all = d.Loops.SelectMany(l => l).ToList();
+                double s = Math.Max(r.Real("Spacing"), Math.Max(all.Max(z => z.Real) - all.Min(z => z.Real), all.Max(z => z.Imaginary) - all.Min(z => z.Imaginary)) / 10);
                 AddBasis(r, d, GridPoints(r, p.Polygon.SelectMany(z => new[] { z - new Complex(s, s), z + new Complex(s, s) }),
                     z => Domain.InLoop(p.Polygon, z) || p.Polygon.Zip(p.Polygon.Skip(1), (a, b) => LineBoundary.DistanceToSegment(z, a, b)).Min() < s));
             }
