@@ -159,15 +159,16 @@ SUResult SUStringGetUTF8Length(String *s, size_t *length)
     return SU_ERROR_NONE;
 }
 
-/* Copies min(length, capacity) bytes; the terminating NUL only when there is room for it. */
+/* The capacity counts the terminating NUL, which is always written: at most capacity - 1 bytes of
+   text are copied, so a buffer of the UTF-8 length alone loses the last byte. */
 SUResult SUStringGetUTF8(String *s, size_t capacity, char *out, size_t *copied)
 {
     if (!is(s, STRING)) return SU_ERROR_INVALID_INPUT;
     if (!out || !copied) return SU_ERROR_NULL_POINTER_OUTPUT;
     size_t n = s->text ? strlen(s->text) : 0;
-    if (n > capacity) n = capacity;
+    if (n >= capacity) n = capacity ? capacity - 1 : 0;
     if (n) memcpy(out, s->text, n);
-    if (n < capacity) out[n] = 0;
+    if (capacity) out[n] = 0;
     *copied = n;
     return SU_ERROR_NONE;
 }

@@ -63,7 +63,7 @@ namespace vdxFcnv
                 0.1,                //INSUNITS_DECIMETERS
                 10.0,               //INSUNITS_DECAMETERS
                 100.0,              //INSUNITS_HECTOMETERS
-                1e+10,              //INSUNITS_GIGAMETERS
+                1e+09,              //INSUNITS_GIGAMETERS
                 1.49597871e+11,     //INSUNITS_ASTRONOMICAL_UNITS
                 9.46073e+15,        //INSUNITS_LIGHT_YEARS
                 3.0856776e+16       //INSUNITS_PARSECS
@@ -1026,8 +1026,9 @@ namespace vdxFcnv
             }
 
             /// <summary>
-            /// Returns "" if either native call fails. The length query sizes the buffer, and the
-            /// same variable then receives the number of bytes copied.
+            /// Returns "" if either native call fails. The length query sizes the buffer, with one
+            /// byte more for the terminator that the copy writes; the same variable then receives
+            /// the number of bytes copied.
             /// </summary>
             public string GetSUString(IntPtr SUstring)
             {
@@ -1035,11 +1036,11 @@ namespace vdxFcnv
                 if (SUStringGetUTF8Length(SUstring, ref length) != SUResult.SU_ERROR_NONE)
                     return "";
 
-                byte[] bytes = new byte[length.ToInt32()];
-                if (SUStringGetUTF8(SUstring, length, bytes, ref length) != SUResult.SU_ERROR_NONE)
+                byte[] bytes = new byte[length.ToInt32() + 1];
+                if (SUStringGetUTF8(SUstring, (IntPtr)bytes.Length, bytes, ref length) != SUResult.SU_ERROR_NONE)
                     return "";
 
-                return Encoding.UTF8.GetString(bytes);
+                return Encoding.UTF8.GetString(bytes, 0, bytes.Length - 1);
             }
 
             /// <summary>
@@ -1137,7 +1138,7 @@ namespace vdxFcnv
 
             /// <summary>
             /// The units are preset to inches, so any early failure still leaves a defined value.
-            /// The formatter is released only after a successful fetch from the model.
+            /// The formatter is released whether or not the fetch from the model succeeds.
             /// </summary>
             public SUResult GetModelUnits(IntPtr model, ref SULengthUnitType units)
             {
@@ -1150,8 +1151,8 @@ namespace vdxFcnv
                 if (res == SUResult.SU_ERROR_NONE)
                 {
                     res = SULengthFormatterGetUnits(fmt, ref units);
-                    SULengthFormatterRelease(ref fmt);
                 }
+                SULengthFormatterRelease(ref fmt);
                 return res;
             }
 
@@ -1169,8 +1170,8 @@ namespace vdxFcnv
                 if (res == SUResult.SU_ERROR_NONE)
                 {
                     res = SULengthFormatterSetUnits(fmt, units);
-                    SULengthFormatterRelease(ref fmt);
                 }
+                SULengthFormatterRelease(ref fmt);
                 return res;
             }
 
