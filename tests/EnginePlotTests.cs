@@ -163,6 +163,9 @@ public class EnginePlotTests
             var circles = doc.Model.Entities.OfType<vdCircle>().ToDictionary(c => c.ToolTip);
             Assert.Equal(new[] { "AnAqSim Convergence Good", "AnAqSim Convergence Poor", "AnAqSim Convergence Very Poor" }, new[] { "a", "b", "c" }.Select(k => circles[k].Layer.Name));
             Assert.Equal(1, circles["c"].Radius, 9);
+            Model.It.Convergence_Data = new List<Tuple<double, double, double, string>> { Tuple.Create(4.0, 4.0, 0.0, "d") };
+            Plot.DrawConvergenceData(vd, 100);
+            Assert.Equal(0.1, doc.Model.Entities.OfType<vdCircle>().Single(c => c.ToolTip == "d").Radius, 9);
         }
     }
 

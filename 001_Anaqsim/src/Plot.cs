@@ -94,9 +94,9 @@ namespace Anaqsim
                 {
                     if (!mypolyline.AppendVertex(new VectorDraw.Geometry.Vertex(Pathline.areaxpoly[i][j], Pathline.areaypoly[i][j], 0)))
                     {
-                        // A failed AppendVertex leaves the whole method, so this polygon and every
-                        // polygon and pathline archive after it are not drawn.
-                        return;
+                        // A failed AppendVertex ends this polygon's vertices; the polygons and
+                        // pathline archives after it are still drawn.
+                        break;
                     }
                 }
                 mypolyline.PenColor.ByLayer = true;
@@ -242,11 +242,11 @@ namespace Anaqsim
             {
                 maxResidual = Math.Max(maxResidual, item.Item3);
             }
-            // When every residual is 0, maxResidual stays 0 and this divides by zero, giving
-            // infinity or NaN for mult. Otherwise the largest residual gets a radius of
-            // windowLength / 100; for example, with windowLength 5000 and a largest residual of
-            // 2500, mult is 0.0008 and that circle's radius is 2.
-            double mult = windowLength / (100.0 * maxResidual);
+            // The largest residual gets a radius of windowLength / 100; for example, with
+            // windowLength 5000 and a largest residual of 2500, mult is 0.0008 and that circle's
+            // radius is 2. When every residual is 0, mult is 0 and every circle gets the floor
+            // radius of the converged points.
+            double mult = maxResidual > 0 ? windowLength / (100.0 * maxResidual) : 0;
             foreach (var item in Model.It.Convergence_Data)
             {
                 //COMPLETELY CONVERGED
@@ -264,9 +264,7 @@ namespace Anaqsim
                     circle.Radius = Math.Max(windowLength / 1000, item.Item3 * mult);
                     circle.LineWeight = VectorDraw.Professional.Constants.VdConstLineWeight.vdLnWt050;
                     circle.ToolTip = item.Item4;
-                    // This branch adds to doc.Model while the other two add to ActiveLayOut, so
-                    // the good circles go to the model layout even if another layout is active.
-                    doc.Model.Entities.AddItem(circle);
+                    doc.ActiveLayOut.Entities.AddItem(circle);
                 }
                 //SMALL AMOUNT OF RESIDUAL ERROR
                 else if (item.Item3 < 1000)

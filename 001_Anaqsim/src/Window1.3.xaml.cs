@@ -237,10 +237,10 @@ namespace Anaqsim
 
                 System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
 
-                // Cancelling the surface dialog returns at once, leaving the wait cursor set and
-                // skipping the annotation and digitize layers, the zoom and the redraw, while
-                // layers added so far stay in the document.
+                // Cancelling the surface dialog draws the model layout instead, as the layout
+                // plot does, so the plot is finished, zoomed and redrawn with the arrow cursor.
                 if (win.DialogResult == false) {
+                    MakePlot(level, true, false);
                     return;
                 }
 

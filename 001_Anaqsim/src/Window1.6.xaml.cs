@@ -25,10 +25,10 @@ namespace Anaqsim {
 		/// </summary>
 		private void menuSnapGridSpacing_Click_1(object sender, RoutedEventArgs e) {
 			var inputWindow = new WindowTextInput(program.SnapGridSpacing.ToString(CultureInfo.InvariantCulture), "Edit the snap grid spacing below, then press OK.  Value must be at least 0.001.");
-			inputWindow.ShowDialog();
+			// A cancelled dialog changes nothing.
+			if (inputWindow.ShowDialog() != true)
+				return;
 			try {
-				// A cancelled dialog still leaves text in TextBox1, so it is parsed and applied
-				// like an accepted one.
 				var area = Convert.ToDouble(inputWindow.TextBox1.Text, CultureInfo.InvariantCulture);
 				if (area < 0.001)
 					throw new SystemException();
@@ -143,8 +143,12 @@ namespace Anaqsim {
 					for (int i = 0; i < lbVertexes.Count; i++) {
 						// Coordinates must match exactly, so the picked point has to land on the
 						// vertex itself, in practice by snapping to it.
-						if (deletePoint.x == lbVertexes[i].x && deletePoint.y == lbVertexes[i].y)
+						// Only the first matching vertex is deleted, so of a point that stands
+						// twice, as the shared start and end of a closed line, one copy stays.
+						if (deletePoint.x == lbVertexes[i].x && deletePoint.y == lbVertexes[i].y) {
 							lbVertexes.RemoveAt(i);
+							break;
+						}
 					}
 				}
 			}

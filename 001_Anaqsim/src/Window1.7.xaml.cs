@@ -576,11 +576,12 @@ namespace Anaqsim {
                         break;
                 }
                 // When the head-specified index runs past that table's rows, the pick is taken as
-                // belonging to the external-gradient table, and its first row is selected.
+                // belonging to the external-gradient table, whose lines follow the head-specified
+                // ones in the model, and its row is the index less the head-specified rows.
                 if(dtEd.Rows.Count <= rowPick && name == "head-specified lines" && program.dtLineExternalHspecGradient.Rows.Count > 0) {
                     dtEd = program.dtLineExternalHspecGradient;
                     name = "head-specified external lines with gradient";
-                    rowPick = 0;
+                    rowPick -= program.dtLineHspec.Rows.Count;
                 }
                 // The row is selected only if the index falls inside the chosen table.
                 if(dtEd.Rows.Count > rowPick) {
@@ -599,53 +600,56 @@ namespace Anaqsim {
 			Microsoft.Office.Interop.Excel.Application excel = new Microsoft.Office.Interop.Excel.ApplicationClass();	// start an Excel application
 			Microsoft.Office.Interop.Excel.Workbook worKbooK = excel.Workbooks.Add(Type.Missing);	// create worbook
 
-			// make list of boundary conditions and control data
-			List<DataTable> dataTables = new List<DataTable>(){
-				program.dtSVASSurfaces, program.dtWellBasisPoints, program.dtAreaVarPoly, program.dtAreaVarDom, program.dtAreaUni,
-				program.dtLineHeter, program.dtLine3rdType2, program.dtLineDrain2, program.dtLineLeakyBarrier2, program.dtLineRiver,
-				program.dtLineQnspec, program.dtLineQspec, program.dtLineExternalHspecGradient, program.dtLineHspec, program.dtWellHspec,
-				program.dtWellQspecMulti, program.dtWellQspec, program.dtUnconfinedInterfaceDomains,
-				program.dtConfinedInterfaceDomains, program.dtConfinedUnconfinedDomains, program.dtTimeSteps, program.dtCheck,
-				program.dtSolution, program.dtGeneral
-			};
-			// loop through list of tables
-			foreach(DataTable dataTable in dataTables) {
-				// Empty tables get no sheet.
-				if(dataTable.Rows.Count > 0) {
-					// Sheets.Add with no arguments inserts the new sheet before the active one, so
-					// the sheets end up in the reverse of the list order.
-					Microsoft.Office.Interop.Excel.Worksheet worKsheeT = (Microsoft.Office.Interop.Excel.Worksheet)(worKbooK.Sheets.Add(Type.Missing, Type.Missing, Type.Missing, Type.Missing));	// make an Excel sheet for this table
-					worKsheeT.Name = dataTable.TableName;
-					// write header
-					for(int i = 1; i < dataTable.Columns.Count + 1; i++) {
-						// Excel cells are 1-based. Row 1 holds the column names and data start at
-						// row 2.
-						worKsheeT.Cells[1, i] = dataTable.Columns[i - 1].ColumnName;	// boundary condition attributes with headings
-					}
-					// write data
-					for(int i = 0; i < dataTable.Rows.Count; i++) {
-						for(int j = 0; j < dataTable.Columns.Count; j++) { // do not display points, like Z, Z1, Z2
-							if(dataTable.Columns[j].ColumnName == "Coordinates") {
-								worKsheeT.Cells[i + 2, j + 1] = "";	// leave the cell empty
-							} else if(dataTable.Rows[i].ItemArray[j].ToString().Length > 0) {
-								// A leading "=" would make Excel read the cell as a formula, so it
-								// is removed: "=K1*2" is written as "K1*2".
-								if(dataTable.Rows[i].ItemArray[j].ToString().Substring(0, 1) == "=") {	// cannot assign a spreadsheet formula!
-									worKsheeT.Cells[i + 2, j + 1] = dataTable.Rows[i].ItemArray[j].ToString().Substring(1);	// remove the "=" sign
-								} else {	// normal, not a formula
-									worKsheeT.Cells[i + 2, j + 1] = dataTable.Rows[i].ItemArray[j].ToString();
+			try {
+				// make list of boundary conditions and control data
+				List<DataTable> dataTables = new List<DataTable>(){
+					program.dtSVASSurfaces, program.dtWellBasisPoints, program.dtAreaVarPoly, program.dtAreaVarDom, program.dtAreaUni,
+					program.dtLineHeter, program.dtLine3rdType2, program.dtLineDrain2, program.dtLineLeakyBarrier2, program.dtLineRiver,
+					program.dtLineQnspec, program.dtLineQspec, program.dtLineExternalHspecGradient, program.dtLineHspec, program.dtWellHspec,
+					program.dtWellQspecMulti, program.dtWellQspec, program.dtUnconfinedInterfaceDomains,
+					program.dtConfinedInterfaceDomains, program.dtConfinedUnconfinedDomains, program.dtTimeSteps, program.dtCheck,
+					program.dtSolution, program.dtGeneral
+				};
+				// loop through list of tables
+				foreach(DataTable dataTable in dataTables) {
+					// Empty tables get no sheet.
+					if(dataTable.Rows.Count > 0) {
+						// Sheets.Add with no arguments inserts the new sheet before the active one, so
+						// the sheets end up in the reverse of the list order.
+						Microsoft.Office.Interop.Excel.Worksheet worKsheeT = (Microsoft.Office.Interop.Excel.Worksheet)(worKbooK.Sheets.Add(Type.Missing, Type.Missing, Type.Missing, Type.Missing));	// make an Excel sheet for this table
+						worKsheeT.Name = dataTable.TableName;
+						// write header
+						for(int i = 1; i < dataTable.Columns.Count + 1; i++) {
+							// Excel cells are 1-based. Row 1 holds the column names and data start at
+							// row 2.
+							worKsheeT.Cells[1, i] = dataTable.Columns[i - 1].ColumnName;	// boundary condition attributes with headings
+						}
+						// write data
+						for(int i = 0; i < dataTable.Rows.Count; i++) {
+							for(int j = 0; j < dataTable.Columns.Count; j++) { // do not display points, like Z, Z1, Z2
+								if(dataTable.Columns[j].ColumnName == "Coordinates") {
+									worKsheeT.Cells[i + 2, j + 1] = "";	// leave the cell empty
+								} else if(dataTable.Rows[i].ItemArray[j].ToString().Length > 0) {
+									// A leading "=" would make Excel read the cell as a formula, so it
+									// is removed: "=K1*2" is written as "K1*2".
+									if(dataTable.Rows[i].ItemArray[j].ToString().Substring(0, 1) == "=") {	// cannot assign a spreadsheet formula!
+										worKsheeT.Cells[i + 2, j + 1] = dataTable.Rows[i].ItemArray[j].ToString().Substring(1);	// remove the "=" sign
+									} else {	// normal, not a formula
+										worKsheeT.Cells[i + 2, j + 1] = dataTable.Rows[i].ItemArray[j].ToString();
+									}
 								}
 							}
 						}
 					}
 				}
-			}
 
-			// save
-			worKbooK.SaveAs(program.FileModelRoot + "xlsx");	// must work - user would have been warned
-			worKbooK.Close();
-			// Quit closes the Excel instance started above.
-			excel.Quit();
+				// save
+				worKbooK.SaveAs(program.FileModelRoot + "xlsx");	// must work - user would have been warned
+				worKbooK.Close();
+			} finally {
+				// Quit closes the Excel instance started above, also when a step fails.
+				excel.Quit();
+			}
 		}
 
 		/// <summary>

@@ -334,6 +334,10 @@ namespace Anaqsim
                     tviModeledExtraction.Header = "";
                     tviHeadsExtraction.Header = "";
                     tviHeadMinusHeadBelow.Header = "";
+                    tviHeadAboveMinusHead.Header = "";
+                    tviTopLeakage.Header = "";
+                    tviBottomLeakage.Header = "";
+                    tviFluxIntoStorage.Header = "";
                     tviLeakageFactorDown.Header = "";
                     tviLeakageFactorUp.Header = "";
                     tviInterfaceElevation.Header = "";

@@ -160,14 +160,22 @@ namespace Anaqsim
         private void menuSumDischargePolyline_Click(object sender, RoutedEventArgs e)
         {
             // Clipboard text is expected to hold one "x y" or "x,y" point per line, read with
-            // invariant culture. A line with fewer than two values throws IndexOutOfRange, and a
-            // non-numeric value throws FormatException. Neither is caught here.
+            // invariant culture. A line with fewer than two values or a non-numeric value shows
+            // an error and sums nothing.
             string[] pts_txt = Clipboard.GetText().Trim().Split(Constant.Newline, System.StringSplitOptions.RemoveEmptyEntries);
             var pts = new DoubleComplex[pts_txt.Length];
-            for (int i = 0; i < pts_txt.Length; i++)
+            try
             {
-                string[] pt = pts_txt[i].Split(Constant.Delimiters, StringSplitOptions.RemoveEmptyEntries);
-                pts[i] = new DoubleComplex(Convert.ToDouble(pt[0], CultureInfo.InvariantCulture), Convert.ToDouble(pt[1], CultureInfo.InvariantCulture));
+                for (int i = 0; i < pts_txt.Length; i++)
+                {
+                    string[] pt = pts_txt[i].Split(Constant.Delimiters, StringSplitOptions.RemoveEmptyEntries);
+                    pts[i] = new DoubleComplex(Convert.ToDouble(pt[0], CultureInfo.InvariantCulture), Convert.ToDouble(pt[1], CultureInfo.InvariantCulture));
+                }
+            }
+            catch
+            {
+                MessageBox.Show("The clipboard must hold the polyline's points, one x,y pair per line.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
             }
             // Discharge is summed at the level last plotted, held in the static plottedLevel.
             program.SumDischargePolyline(pts, plottedLevel);

@@ -269,7 +269,7 @@ namespace Anaqsim
         private void menuXAxisLimits_Click(object sender, RoutedEventArgs e)
         {
             WindowTextInput thisWindow = new WindowTextInput(chart.ChartAreas["thisChart"].AxisX.Minimum.ToString(CultureInfo.InvariantCulture) + ", " + chart.ChartAreas["thisChart"].AxisX.Maximum.ToString(CultureInfo.InvariantCulture) + ", " + chart.ChartAreas["thisChart"].AxisX.MajorGrid.Interval.ToString(CultureInfo.InvariantCulture), "X minimum, X maximum, interval:");
-            thisWindow.ShowDialog();
+            if (thisWindow.ShowDialog() != true) return;
             try
             {
                 //did the user enter 3 valid limits?
@@ -307,7 +307,7 @@ namespace Anaqsim
         {
 
             WindowTextInput thisWindow = new WindowTextInput(chart.ChartAreas["thisChart"].AxisY.Minimum.ToString(CultureInfo.InvariantCulture) + ", " + chart.ChartAreas["thisChart"].AxisY.Maximum.ToString(CultureInfo.InvariantCulture) + ", " + chart.ChartAreas["thisChart"].AxisY.MajorGrid.Interval.ToString(CultureInfo.InvariantCulture), "Y minimum, Y maximum, interval:");
-            thisWindow.ShowDialog();
+            if (thisWindow.ShowDialog() != true) return;
             try
             {
                 //did the user enter 3 valid limits?
@@ -333,14 +333,15 @@ namespace Anaqsim
         }
 
         /// <summary>
-        /// The chart is rendered to PNG in memory and placed on the clipboard as a bitmap.
+        /// The chart is rendered to PNG in memory and placed on the clipboard as a bitmap, copied
+        /// there at once, while the stream it is read from is still open.
         /// </summary>
         private void menuCopyChartImage_Click(object sender, RoutedEventArgs e)
         {
             using (MemoryStream stream = new MemoryStream())
             {
                 chart.SaveImage(stream, ChartImageFormat.Png);
-                Clipboard.SetDataObject(new System.Drawing.Bitmap(stream));
+                Clipboard.SetDataObject(new System.Drawing.Bitmap(stream), true);
             }
         }
     }

@@ -32,7 +32,11 @@ namespace Anaqsim
             string errortext = "";
             try
             {
-                if (textBoxCoordinates.Text == "") throw new System.SystemException();
+                if (textBoxCoordinates.Text == "")
+                {
+                    errortext = "No coordinates were entered.  Please check and correct.";
+                    throw new System.SystemException();
+                }
                 else
                 {
                     int nDelimiters;

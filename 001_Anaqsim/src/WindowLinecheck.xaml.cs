@@ -422,6 +422,7 @@ namespace Anaqsim
             catch
             {
                 MessageBox.Show("Error in creating the plot.  Please check your input.", "Input Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
             }
             Close();
         }
