@@ -62,6 +62,6 @@ namespace VectorDraw.Geometry
 
 namespace VectorDraw.Geometry.TransformMatrix
 {
-    // Window1.8.xaml.cs imports this namespace; nothing is used from it.
+    // Window1.PlotState.cs imports this namespace; nothing is used from it.
     internal static class NamespacePlaceholder { }
 }
