@@ -118,7 +118,7 @@ public class EngineTransientTests
             Model m = Model.FromTables(transient);
             Assert.Equal(m.Domains[0].Samples.Count + 1, Model.ReadHeads(hds).Count);
             foreach (VerticalPoint v in m.Domains[0].Samples) Assert.Equal(steady.At(v.P.Z.Real, v.P.Z.Imaginary).Head, m.PreviousHead(v.P, 0), 12);
-            Assert.Equal(steady.At(0.2, 0).Head, m.BCSWellQ[0].Hwell_initital, 12);
+            Assert.Equal(steady.At(0.2, 0).Head, m.BCSWellQ[0].Hwell_initial, 12);
         }
         finally
         {

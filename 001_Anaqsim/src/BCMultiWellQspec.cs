@@ -8,7 +8,7 @@ namespace Anaqsim
     {
         public string Label;
         public Well[] Well;
-        public double Hwell_initital;
+        public double Hwell_initial;
         internal double[] Total;
 
         internal void Equations(Solver s)

@@ -5,6 +5,6 @@ namespace Anaqsim
     {
         public string Label;
         public Well Well;
-        public double Hwell_initital;
+        public double Hwell_initial;
     }
 }

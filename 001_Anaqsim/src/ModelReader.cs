@@ -310,7 +310,7 @@ namespace Anaqsim
             {
                 Well w = NewWell(r, DomainNamed(r, r.Text("Domain")), false);
                 Given(w, r.Reals("Discharge"));
-                m.BCSWellQ.Add(new BCSingleWellQspec { Label = r.Label, Well = w, Hwell_initital = m.InitialHead(w.Domain, w.Spwell.C) });
+                m.BCSWellQ.Add(new BCSingleWellQspec { Label = r.Label, Well = w, Hwell_initial = m.InitialHead(w.Domain, w.Spwell.C) });
             }
             foreach (InputRow r in Rows("dtWellHspec"))
             {
@@ -320,7 +320,7 @@ namespace Anaqsim
             {
                 var wells = Names(r, "Domains").Select(d => NewWell(r, d, true)).ToArray();
                 if (wells.Length == 0) throw r.Error("Domains must name at least one domain");
-                m.BCMWellQ.Add(new BCMultiWellQspec { Label = r.Label, Well = wells, Total = r.Reals("Discharge"), Hwell_initital = m.InitialHead(wells[0].Domain, wells[0].Spwell.C) });
+                m.BCMWellQ.Add(new BCMultiWellQspec { Label = r.Label, Well = wells, Total = r.Reals("Discharge"), Hwell_initial = m.InitialHead(wells[0].Domain, wells[0].Spwell.C) });
             }
         }
 

@@ -107,7 +107,7 @@ namespace Anaqsim
             // Drawing each pathline archive
             foreach (var archive in Pathline.pathlineArchives)
             {
-                VectorDraw.Professional.vdFigures.vdInsert directive;
+                VectorDraw.Professional.vdFigures.vdInsert start;
                 // Termination stays null when the archive has no end point, and in that case no
                 // end marker is drawn.
                 VectorDraw.Professional.vdFigures.vdInsert termination = null;
@@ -115,11 +115,11 @@ namespace Anaqsim
                 List<VectorDraw.Professional.vdFigures.vdInsert> arrows = new List<VectorDraw.Professional.vdFigures.vdInsert>();
 
                 //Defining vdInserts
-                directive = new VectorDraw.Professional.vdFigures.vdInsert();
+                start = new VectorDraw.Professional.vdFigures.vdInsert();
                 // StartPoint and TerminatePoint carry x, y, z and the tooltip text in Item1 to
                 // Item4.
-                directive.InsertionPoint = new VectorDraw.Geometry.gPoint(archive.StartPoint.Item1, archive.StartPoint.Item2, archive.StartPoint.Item3);
-                directive.ToolTip = archive.StartPoint.Item4;
+                start.InsertionPoint = new VectorDraw.Geometry.gPoint(archive.StartPoint.Item1, archive.StartPoint.Item2, archive.StartPoint.Item3);
+                start.ToolTip = archive.StartPoint.Item4;
                 if (archive.TerminatePoint != null)
                 {
                     termination = new VectorDraw.Professional.vdFigures.vdInsert();
@@ -167,13 +167,13 @@ namespace Anaqsim
                 vd.BaseControl.ActiveDocument.ActiveLayer = vd.BaseControl.ActiveDocument.Layers.FindName("AnAqSim Pathline Start Points: " + archive.PathlineLabel);
 
                 // Drawing pathline start point
-                directive.SetUnRegisterDocument(vd.BaseControl.ActiveDocument);
-                directive.setDocumentDefaults();
+                start.SetUnRegisterDocument(vd.BaseControl.ActiveDocument);
+                start.setDocumentDefaults();
                 // If the block was never created, FindName gives no block and the insert has
                 // nothing to show, so PathlineSettings has to run first.
-                directive.Block = vd.BaseControl.ActiveDocument.Blocks.FindName("AnAqSim pathlineStart");
-                directive.PenColor.ByLayer = true;
-                vd.BaseControl.ActiveDocument.ActiveLayOut.Entities.AddItem(directive);
+                start.Block = vd.BaseControl.ActiveDocument.Blocks.FindName("AnAqSim pathlineStart");
+                start.PenColor.ByLayer = true;
+                vd.BaseControl.ActiveDocument.ActiveLayOut.Entities.AddItem(start);
 
                 vd.BaseControl.ActiveDocument.ActiveLayer = vd.BaseControl.ActiveDocument.Layers.FindName("AnAqSim Pathlines: " + archive.PathlineLabel);
                 // Drawing path line string

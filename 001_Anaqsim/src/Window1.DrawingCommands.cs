@@ -53,21 +53,21 @@ namespace Anaqsim
 			} 
             // The lock flags are read back from the menu check state rather than the layer, so
             // when a layer is missing the flag keeps whatever the menu already showed.
-            LockElementLayer = !(bool)menuSnapElements.IsChecked;
+            LockElementLayer = !menuSnapElements.IsChecked;
 
             lyr = vdScrollableControl1.BaseControl.ActiveDocument.Layers.FindName("AnAqSim Basemap");
             if (lyr != null)                    //update menu check box in case layer was locked/unlocked in layer manager
             {
                 menuSnapBaseMap.IsChecked = !lyr.Lock;  
             }
-            LockBasemapLayer = !(bool)menuSnapBaseMap.IsChecked;
+            LockBasemapLayer = !menuSnapBaseMap.IsChecked;
 
             lyr = vdScrollableControl1.BaseControl.ActiveDocument.Layers.FindName("AnAqSim Digitized Data");
 			if (lyr != null)                    //update menu check box in case layer was locked/unlocked in layer manager
 			{
                 menuSnapDigitized.IsChecked = !lyr.Lock;
 			}
-			LockDigitizeLayer = !(bool)menuSnapDigitized.IsChecked;
+			LockDigitizeLayer = !menuSnapDigitized.IsChecked;
 
 			vdScrollableControl1.BaseControl.ActiveDocument.Redraw(true);
 

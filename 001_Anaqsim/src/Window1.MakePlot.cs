@@ -299,17 +299,17 @@ namespace Anaqsim
                     LayerProperties.CheckAndSetLayerProperties(contourLayer);
                        // A second, heavier contour layer (0.60 mm) exists beside the normal one;
                        // DrawContours decides which lines go on each.
-                       vdLayer contourLayer_50 = doc.Layers.Add("AnAqSim Contours-Heavy");
-                    contourLayer_50.PenColor.SystemColor =
+                       vdLayer contourLayerHeavy = doc.Layers.Add("AnAqSim Contours-Heavy");
+                    contourLayerHeavy.PenColor.SystemColor =
                        System.Drawing.Color.Blue;
-                    contourLayer_50.LineWeight = VdConstLineWeight.VD_LWEIGHT_0_60MM;
-                    LayerProperties.CheckAndSetLayerProperties(contourLayer_50);
+                    contourLayerHeavy.LineWeight = VdConstLineWeight.VD_LWEIGHT_0_60MM;
+                    LayerProperties.CheckAndSetLayerProperties(contourLayerHeavy);
 
                     double contourIncrement = program.ContourIncrement;
                       grid.DrawContours(vdScrollableControl1, contourIncrement,
                           program.ContourMinimum, program.ContourMaximum);
                     contourLayer.Lock = true;
-                    contourLayer_50.Lock = true;
+                    contourLayerHeavy.Lock = true;
                     // Numbers use the invariant culture so the summary shows a period decimal
                     // point in any locale.
                     plotinfo +=

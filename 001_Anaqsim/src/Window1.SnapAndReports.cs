@@ -29,10 +29,10 @@ namespace Anaqsim {
 			if (inputWindow.ShowDialog() != true)
 				return;
 			try {
-				var area = Convert.ToDouble(inputWindow.TextBox1.Text, CultureInfo.InvariantCulture);
-				if (area < 0.001)
+				var spacing = Convert.ToDouble(inputWindow.TextBox1.Text, CultureInfo.InvariantCulture);
+				if (spacing < 0.001)
 					throw new SystemException();
-				program.SnapGridSpacing = area;
+				program.SnapGridSpacing = spacing;
 				// Spacing is kept in the program settings and pushed to both snap axes, so the
 				// grid stays square.
 				vdScrollableControl1.BaseControl.ActiveDocument.SnapSpaceX = program.SnapGridSpacing;
@@ -292,10 +292,10 @@ namespace Anaqsim {
 			string[] s = Clipboard.GetText().Split(Constant.Newline, StringSplitOptions.RemoveEmptyEntries);
 
 			int line = 0; int irow = 1;
-			IEnumerable<string> constants;
+			IEnumerable<string> domainNames;
 			string label = "";
 			string domain = "";
-			bool constantsCorrect = false;
+			bool domainFound = false;
 			int parameters = 3;
 			bool driesUp = false;
 			string[] fields;
@@ -317,11 +317,11 @@ namespace Anaqsim {
 						label = fields[0];
 						domain = fields[1];
 						// The domain must match an existing domain name exactly, including case.
-						constants = program.DomainNameList();
-						foreach (string dom in constants) {
-							if (dom == domain) constantsCorrect = true;
+						domainNames = program.DomainNameList();
+						foreach (string dom in domainNames) {
+							if (dom == domain) domainFound = true;
 						}
-						if (!constantsCorrect) throw new Exception();
+						if (!domainFound) throw new Exception();
 						parameters = Convert.ToInt32(fields[2]);
 						if (parameters < 1 || parameters > 10) throw new Exception();
 						driesUp = Convert.ToBoolean(fields[3]);

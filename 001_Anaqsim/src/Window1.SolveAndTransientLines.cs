@@ -24,7 +24,6 @@ using VectorDraw.Professional.Constants;
 using VectorDraw.Professional.vdCollections;
 using VectorDraw.Professional.ActionUtilities;
 using VectorDraw.Serialize;
-using System.Threading;
 using System.Data.OleDb;
 using System.IO.Ports;
 using System.Globalization;

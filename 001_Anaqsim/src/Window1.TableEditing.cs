@@ -365,7 +365,7 @@ namespace Anaqsim {
 					// Empty pieces are skipped, such as the one after the trailing newline written
 					// by the copy handlers.
 					if(ClipRow.Length > 0) {
-						string[] ClipCells = ClipRow.Split(new char[] { '\t' });
+						string[] ClipCells = ClipRow.Split(Constant.Tab);
 						foreach(string ClipCell in ClipCells) {
 							// Extra cells beyond the grid's column count are cut off. A row with
 							// fewer cells fills only the leading columns.
@@ -691,8 +691,8 @@ namespace Anaqsim {
 			fileSetName.Title = "Save Contour Grid Data As Surfer Grid ASCII File...";
 			fileSetName.CheckFileExists = false;
 			fileSetName.OverwritePrompt = true;
-			bool? cancel = fileSetName.ShowDialog();
-			if(cancel == true) {
+			bool? dialogResult = fileSetName.ShowDialog();
+			if(dialogResult == true) {
 				Grid contourGrid = new Grid(program.WindowCoords, program.NContourPoints, program.ContourSurface, plottedLevel, 0);
 				StreamWriter writer = new StreamWriter(fileSetName.FileName);
 				// Surfer ASCII grid layout: a "DSAA" tag, then nx ny, xmin xmax, ymin ymax, and
@@ -825,7 +825,7 @@ namespace Anaqsim {
 			string[] selection = new string[extNames.Count];
 			for (int i = 0; i < extNames.Count; i++)
 			{
-				selection[i] = extNames[i].ToString(CultureInfo.InvariantCulture);
+				selection[i] = extNames[i];
 			}
 			WindowSelectFromList selectBC = new WindowSelectFromList("Select Boundary", "", selection, false, false);
 			selectBC.ShowDialog();

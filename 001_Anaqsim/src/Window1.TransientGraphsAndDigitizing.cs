@@ -63,25 +63,24 @@ namespace Anaqsim
             WindowSelectFromList windowSelectFromList = new WindowSelectFromList("Select Well", "", strArray, false, false);
             windowSelectFromList.ShowDialog();
             bool? dialogResult = windowSelectFromList.DialogResult;
-            bool flag = false;
             // The dialog is abandoned only when DialogResult is explicitly false; a null result
             // falls through and charts the current selection.
-            if (dialogResult.GetValueOrDefault() == flag && dialogResult.HasValue)
+            if (dialogResult.GetValueOrDefault() == false && dialogResult.HasValue)
                 return;
-            List<ChartSeries> xAxes = new List<ChartSeries>();
+            List<ChartSeries> seriesList = new List<ChartSeries>();
             ChartSeries chartSeries = new ChartSeries(windowSelectFromList.listBoxSelect.SelectedItem.ToString());
             // The first point is the initial well head at time zero, before any solved step.
             if (windowSelectFromList.listBoxSelect.SelectedIndex < Model.It.BCSWellQ.Count)
                 chartSeries.XY.Add(new double[2]
                 {
           0.0,
-          Model.It.BCSWellQ[windowSelectFromList.listBoxSelect.SelectedIndex].Hwell_initital
+          Model.It.BCSWellQ[windowSelectFromList.listBoxSelect.SelectedIndex].Hwell_initial
                 });
             else
                 chartSeries.XY.Add(new double[2]
                 {
           0.0,
-          Model.It.BCMWellQ[windowSelectFromList.listBoxSelect.SelectedIndex - Model.It.BCSWellQ.Count].Hwell_initital
+          Model.It.BCMWellQ[windowSelectFromList.listBoxSelect.SelectedIndex - Model.It.BCSWellQ.Count].Hwell_initial
                 });
             // Each solved step i is plotted at Times[i + 1], the end of the step, so Times must
             // hold MaxSolveTimeStep + 2 entries.
@@ -101,8 +100,8 @@ namespace Anaqsim
           spwell.Head
                 });
             }
-            xAxes.Add(chartSeries);
-            WindowChart windowChart = new WindowChart(xAxes, new string[2] { "Time", "Head" }, "Transient head at discharge-specified well: " + windowSelectFromList.listBoxSelect.SelectedItem.ToString());
+            seriesList.Add(chartSeries);
+            WindowChart windowChart = new WindowChart(seriesList, new string[2] { "Time", "Head" }, "Transient head at discharge-specified well: " + windowSelectFromList.listBoxSelect.SelectedItem.ToString());
             if (windowChart == null)
                 return;
             windowChart.Show();
@@ -135,10 +134,9 @@ namespace Anaqsim
                 WindowSelectFromList windowSelectFromList = new WindowSelectFromList("Select Boundary", "", strArray, false, false);
                 windowSelectFromList.ShowDialog();
                 bool? dialogResult = windowSelectFromList.DialogResult;
-                bool flag = false;
-                if (dialogResult.GetValueOrDefault() == flag && dialogResult.HasValue)
+                if (dialogResult.GetValueOrDefault() == false && dialogResult.HasValue)
                     return;
-                List<ChartSeries> xAxes = new List<ChartSeries>();
+                List<ChartSeries> seriesList = new List<ChartSeries>();
                 ChartSeries chartSeries = new ChartSeries(windowSelectFromList.listBoxSelect.SelectedItem.ToString());
                 // Each step adds two points with the same discharge, at the step's start and end
                 // times, so the chart draws a flat stair for every step. For example, with Times
@@ -156,8 +154,8 @@ namespace Anaqsim
             Model.It.BCLH[numList[windowSelectFromList.listBoxSelect.SelectedIndex]].TotalQ(index)
                     });
                 }
-                xAxes.Add(chartSeries);
-                WindowChart windowChart = new WindowChart(xAxes, new string[2]
+                seriesList.Add(chartSeries);
+                WindowChart windowChart = new WindowChart(seriesList, new string[2]
                 {
           "Time",
           "Discharge"
@@ -187,10 +185,9 @@ namespace Anaqsim
                 WindowSelectFromList windowSelectFromList = new WindowSelectFromList("Select Boundary", "", strArray, false, false);
                 windowSelectFromList.ShowDialog();
                 bool? dialogResult = windowSelectFromList.DialogResult;
-                bool flag = false;
-                if (dialogResult.GetValueOrDefault() == flag && dialogResult.HasValue)
+                if (dialogResult.GetValueOrDefault() == false && dialogResult.HasValue)
                     return;
-                List<ChartSeries> xAxes = new List<ChartSeries>();
+                List<ChartSeries> seriesList = new List<ChartSeries>();
                 ChartSeries chartSeries = new ChartSeries(windowSelectFromList.listBoxSelect.SelectedItem.ToString());
                 // This builds the same stair-step series as the head-specified line chart, but
                 // from river boundaries addressed directly by list index.
@@ -207,8 +204,8 @@ namespace Anaqsim
             Model.It.BCLR[windowSelectFromList.listBoxSelect.SelectedIndex].TotalQ(index)
                     });
                 }
-                xAxes.Add(chartSeries);
-                WindowChart windowChart = new WindowChart(xAxes, new string[2]
+                seriesList.Add(chartSeries);
+                WindowChart windowChart = new WindowChart(seriesList, new string[2]
                 {
           "Time",
           "Discharge"
@@ -227,8 +224,7 @@ namespace Anaqsim
             if (menuMakePlotEntire.IsEnabled && MessageBox.Show("Proceeding will overwrite the solved model in memory. Click OK to proceed.", "Check before drawing elements", MessageBoxButton.OKCancel, MessageBoxImage.Question) == MessageBoxResult.Cancel)
                 return;
             bool? nullable = new WindowSetPlotLevelTime(Window1.plottedLevel, Window1.plottedStrengthIndex).ShowDialog();
-            bool flag = false;
-            if (nullable.GetValueOrDefault() == flag && nullable.HasValue)
+            if (nullable.GetValueOrDefault() == false && nullable.HasValue)
                 return;
             // Reloading the input and disabling the solved-plot menus keeps them from being used
             // against a model that no longer matches the plot. plotReadyForTVI is cleared for the
@@ -245,8 +241,7 @@ namespace Anaqsim
             if (menuMakePlotEntire.IsEnabled && MessageBox.Show("Proceeding will overwrite the solved model in memory. Click OK to proceed.", "Check before drawing SVAS surface", MessageBoxButton.OKCancel, MessageBoxImage.Question) == MessageBoxResult.Cancel)
                 return;
             bool? nullable = new WindowSetPlotLevelTime(Window1.plottedLevel, Window1.plottedStrengthIndex).ShowDialog();
-            bool flag = false;
-            if (nullable.GetValueOrDefault() == flag && nullable.HasValue)
+            if (nullable.GetValueOrDefault() == false && nullable.HasValue)
                 return;
             // This follows the same order as plotting elements, but the MakePlot flags request the
             // SVAS surface instead.
@@ -284,10 +279,9 @@ namespace Anaqsim
                 });
                 windowGetInput.ShowDialog();
                 bool? dialogResult = windowGetInput.DialogResult;
-                bool flag = false;
-                if (dialogResult.GetValueOrDefault() == flag && dialogResult.HasValue)
+                if (dialogResult.GetValueOrDefault() == false && dialogResult.HasValue)
                     return;
-                int int32 = Convert.ToInt32(windowGetInput.listBox1.SelectedItem);
+                int sides = Convert.ToInt32(windowGetInput.listBox1.SelectedItem);
                 // The digitized shape goes on the Digitized Data layer, which the selection filter
                 // below keeps selectable.
                 this.vdScrollableControl1.BaseControl.ActiveDocument.ActiveLayer = this.vdScrollableControl1.BaseControl.ActiveDocument.Layers.FindName("AnAqSim Digitized Data");
@@ -302,23 +296,23 @@ namespace Anaqsim
                 // repeated points.
                 if (vdCircle.Radius == 0.0)
                 {
-                    int num1 = (int)System.Windows.MessageBox.Show((System.Windows.Window)this, "The circle you digitized has zero radius (both digitized points at same location). Please try again.", "Error digitizing", MessageBoxButton.OK, MessageBoxImage.Hand);
+                    System.Windows.MessageBox.Show(this, "The circle you digitized has zero radius (both digitized points at same location). Please try again.", "Error digitizing", MessageBoxButton.OK, MessageBoxImage.Hand);
                 }
                 else
                 {
                     // Divide spreads the given number of points evenly around the circle.
-                    gPoints gPoints = vdCircle.Divide(int32);
+                    gPoints gPoints = vdCircle.Divide(sides);
                     string text = "";
                     foreach (gPoint gPoint in gPoints)
-                        text = text + gPoint.x.ToString((IFormatProvider)CultureInfo.InvariantCulture) + ", " + gPoint.y.ToString((IFormatProvider)CultureInfo.InvariantCulture) + "\n";
+                        text = text + gPoint.x.ToString(CultureInfo.InvariantCulture) + ", " + gPoint.y.ToString(CultureInfo.InvariantCulture) + "\n";
                     // Trim drops the trailing newline after the last vertex.
                     System.Windows.Clipboard.SetText(text.Trim());
-                    System.Windows.MessageBox.Show((System.Windows.Window)this, "You have digitized a circle polygon with " + int32.ToString((IFormatProvider)CultureInfo.InvariantCulture) + " vertexes. The coordinates are in the system clipboard and may be pasted into your input for coordinates or into a word processor for examination.");
+                    System.Windows.MessageBox.Show(this, "You have digitized a circle polygon with " + sides.ToString(CultureInfo.InvariantCulture) + " vertexes. The coordinates are in the system clipboard and may be pasted into your input for coordinates or into a word processor for examination.");
                 }
             }
             catch
             {
-                int num = (int)System.Windows.MessageBox.Show("Error digitizing. Please see instructions in User Guide and try again.", "Digitizing Error", MessageBoxButton.OK, MessageBoxImage.Hand);
+                System.Windows.MessageBox.Show("Error digitizing. Please see instructions in User Guide and try again.", "Digitizing Error", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
         }
 
@@ -335,10 +329,9 @@ namespace Anaqsim
                 });
                 windowGetInput.ShowDialog();
                 bool? dialogResult = windowGetInput.DialogResult;
-                bool flag = false;
-                if (dialogResult.GetValueOrDefault() == flag && dialogResult.HasValue)
+                if (dialogResult.GetValueOrDefault() == false && dialogResult.HasValue)
                     return;
-                int end = Convert.ToInt32(windowGetInput.listBox1.SelectedItem);
+                int sides = Convert.ToInt32(windowGetInput.listBox1.SelectedItem);
                 this.vdScrollableControl1.BaseControl.ActiveDocument.ActiveLayer = this.vdScrollableControl1.BaseControl.ActiveDocument.Layers.FindName("AnAqSim Digitized Data");
                 if (!this.vdScrollableControl1.BaseControl.ActiveDocument.CommandAction.CmdEllipse(null, null, null))
                     return;
@@ -346,44 +339,44 @@ namespace Anaqsim
                 // Either axis being zero collapses the ellipse to a line or a point.
                 if (vdEllipse.MajorLength == 0.0 || vdEllipse.MinorLength == 0.0)
                 {
-                    int num1 = (int)System.Windows.MessageBox.Show((System.Windows.Window)this, "The ellipse you digitized has zero length (digitized points at same location). Please try again.", "Error digitizing", MessageBoxButton.OK, MessageBoxImage.Hand);
+                    System.Windows.MessageBox.Show(this, "The ellipse you digitized has zero length (digitized points at same location). Please try again.", "Error digitizing", MessageBoxButton.OK, MessageBoxImage.Hand);
                 }
                 else
                 {
                     // This is the angular step in radians. For example, 20 sides gives 2π/20 ≈
                     // 0.314.
-                    double num2 = 6.283185307179586 / (double)end;
-                    string str1 = "";
-                    string str2 = "";
+                    double dAngle = 2 * Math.PI / sides;
+                    string text = "";
+                    string firstLine = "";
                     // Major and minor lengths are normalized before they are used as the
                     // semi-axes.
                     vdEllipse.fixMajorMinorLength();
-                    DoubleComplex doubleComplex1 = new DoubleComplex(vdEllipse.Center.x, vdEllipse.Center.y);
+                    DoubleComplex center = new DoubleComplex(vdEllipse.Center.x, vdEllipse.Center.y);
                     // A unit complex number at MajorAngle rotates points from the ellipse's own
                     // axes into drawing coordinates.
-                    DoubleComplex doubleComplex2 = DoubleComplex.FromPolar(1.0, vdEllipse.MajorAngle);
-                    for (int index = 0; index < end; ++index)
+                    DoubleComplex rotation = DoubleComplex.FromPolar(1.0, vdEllipse.MajorAngle);
+                    for (int index = 0; index < sides; ++index)
                     {
-                        double num1 = (double)index * num2;
+                        double phi = index * dAngle;
                         // The point is center + e^(i·MajorAngle)·(a·cosφ + i·b·sinφ). For example,
                         // with center (0, 0), a = 4, b = 2, angle 0 and φ = π/2, the point is (0,
                         // 2).
-                        DoubleComplex doubleComplex3 = doubleComplex1 + doubleComplex2 * new DoubleComplex(vdEllipse.MajorLength * Math.Cos(num1), vdEllipse.MinorLength * Math.Sin(num1));
-                        str1 = str1 + doubleComplex3.Real.ToString((IFormatProvider)CultureInfo.InvariantCulture) + ", " + doubleComplex3.Imag.ToString((IFormatProvider)CultureInfo.InvariantCulture) + "\n";
+                        DoubleComplex point = center + rotation * new DoubleComplex(vdEllipse.MajorLength * Math.Cos(phi), vdEllipse.MinorLength * Math.Sin(phi));
+                        text = text + point.Real.ToString(CultureInfo.InvariantCulture) + ", " + point.Imag.ToString(CultureInfo.InvariantCulture) + "\n";
                         // The first vertex line is kept so it can be appended at the end.
                         if (index == 0)
-                            str2 = str1;
+                            firstLine = text;
                     }
-                    // Repeating the first vertex closes the polygon, so the clipboard holds end +
+                    // Repeating the first vertex closes the polygon, so the clipboard holds sides +
                     // 1 lines. The circle output does not repeat its first point.
-                    string str3 = str1 + str2;
-                    System.Windows.Clipboard.SetText(str3.Trim());
-                    System.Windows.MessageBox.Show((System.Windows.Window)this, "You have digitized an ellipse polygon with " + end.ToString((IFormatProvider)CultureInfo.InvariantCulture) + " vertexes. The coordinates are in the system clipboard and may be pasted into your input for coordinates or into a word processor for examination.");
+                    string closedText = text + firstLine;
+                    System.Windows.Clipboard.SetText(closedText.Trim());
+                    System.Windows.MessageBox.Show(this, "You have digitized an ellipse polygon with " + sides.ToString(CultureInfo.InvariantCulture) + " vertexes. The coordinates are in the system clipboard and may be pasted into your input for coordinates or into a word processor for examination.");
                 }
             }
             catch
             {
-                int num = (int)System.Windows.MessageBox.Show("Error digitizing. Please see instructions in User Guide and try again.", "Digitizing Error", MessageBoxButton.OK, MessageBoxImage.Hand);
+                System.Windows.MessageBox.Show("Error digitizing. Please see instructions in User Guide and try again.", "Digitizing Error", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
         }
 
@@ -395,7 +388,7 @@ namespace Anaqsim
             }
             catch
             {
-                int num = (int)System.Windows.MessageBox.Show((System.Windows.Window)this, "Make sure your computer is connected to the internet.  Try accessing https://userguide.example directly", "Error opening help", MessageBoxButton.OK, MessageBoxImage.Hand);
+                System.Windows.MessageBox.Show(this, "Make sure your computer is connected to the internet.  Try accessing https://userguide.example directly", "Error opening help", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
         }
 
@@ -417,64 +410,64 @@ namespace Anaqsim
                 DomainConfinedUnconfined confinedUnconfined = domain as DomainConfinedUnconfined;
                 DomainUnconfinedInterface unconfinedInterface = domain as DomainUnconfinedInterface;
                 DomainConfinedInterface confinedInterface = domain as DomainConfinedInterface;
-                double num1;
-                double num2;
+                double headLow;
+                double headHigh;
                 if (confinedUnconfined != null)
                 {
                     // Unconfined domains are sampled from half a thickness below the bottom up to
                     // mid-thickness. For example, bottom 0 and top 10 give a range of -5 to 5.
                     if (confinedUnconfined.Kind == "unconfined")
                     {
-                        num1 = confinedUnconfined.BottomEl - 0.5 * (confinedUnconfined.TopEl - confinedUnconfined.BottomEl);
-                        num2 = 0.5 * (confinedUnconfined.TopEl + confinedUnconfined.BottomEl);
+                        headLow = confinedUnconfined.BottomEl - 0.5 * (confinedUnconfined.TopEl - confinedUnconfined.BottomEl);
+                        headHigh = 0.5 * (confinedUnconfined.TopEl + confinedUnconfined.BottomEl);
                     }
                     else
                     {
                         // Domain kinds other than these two are skipped and produce no series.
                         if (!(confinedUnconfined.Kind == "confined/unconfined"))
                             continue;
-                        num1 = confinedUnconfined.BottomEl - 0.5 * (confinedUnconfined.TopEl - confinedUnconfined.BottomEl);
+                        headLow = confinedUnconfined.BottomEl - 0.5 * (confinedUnconfined.TopEl - confinedUnconfined.BottomEl);
                         // Confined/unconfined domains extend to 20% of the thickness above the
                         // top, so the transition at the top is shown. For example, bottom 0 and
                         // top 10 give -5 to 12.
-                        num2 = confinedUnconfined.TopEl + 0.2 * (confinedUnconfined.TopEl - confinedUnconfined.BottomEl);
+                        headHigh = confinedUnconfined.TopEl + 0.2 * (confinedUnconfined.TopEl - confinedUnconfined.BottomEl);
                     }
                 }
                 else if (unconfinedInterface != null)
                 {
                     // Interface domains span half the HMin-to-HToe gap on each side. For example,
                     // HMin 2 and HToe 6 give 0 to 8.
-                    num1 = unconfinedInterface.HMin - 0.5 * (unconfinedInterface.HToe - unconfinedInterface.HMin);
-                    num2 = unconfinedInterface.HToe + 0.5 * (unconfinedInterface.HToe - unconfinedInterface.HMin);
+                    headLow = unconfinedInterface.HMin - 0.5 * (unconfinedInterface.HToe - unconfinedInterface.HMin);
+                    headHigh = unconfinedInterface.HToe + 0.5 * (unconfinedInterface.HToe - unconfinedInterface.HMin);
                 }
                 else
                 {
                     if (confinedInterface == null)
                         continue;
-                    num1 = confinedInterface.HMin - 0.5 * (confinedInterface.HToe - confinedInterface.HMin);
-                    num2 = confinedInterface.HToe + 0.5 * (confinedInterface.HToe - confinedInterface.HMin);
+                    headLow = confinedInterface.HMin - 0.5 * (confinedInterface.HToe - confinedInterface.HMin);
+                    headHigh = confinedInterface.HToe + 0.5 * (confinedInterface.HToe - confinedInterface.HMin);
                 }
                 ChartSeries chartSeries = new ChartSeries(domain.Label);
                 // This samples 101 evenly spaced heads, including both ends of the range.
                 for (int index = 0; index <= 100; ++index)
                 {
-                    double num3 = num1 + (num2 - num1) * Convert.ToDouble((object)index, (IFormatProvider)CultureInfo.InvariantCulture) / 100.0;
+                    double head = headLow + (headHigh - headLow) * Convert.ToDouble(index, CultureInfo.InvariantCulture) / 100.0;
                     if (whatToPlot == "S")
                         chartSeries.XY.Add(new double[2]
                         {
-              num3,
-              domain.Storativity(num3)
+              head,
+              domain.Storativity(head)
                         });
                     else if (whatToPlot == "CTup")
                         chartSeries.XY.Add(new double[2]
                         {
-              num3,
+              head,
               1.0 / domain.VertResistFactTop()
                         });
                     else if (whatToPlot == "CTdown")
                         chartSeries.XY.Add(new double[2]
                         {
-              num3,
+              head,
               1.0 / domain.VertResistFactBot()
                         });
                 }
@@ -502,10 +495,10 @@ namespace Anaqsim
             // document's named selections.
             vdSelection.SetUnRegisterDocument(activeDocument);
             vdSelection.Name = "ents";
-            System.Windows.MessageBox.Show((System.Windows.Window)this, "Use left mouse button to select vertexes of a polygon.  After the last vertex is selected, click the right mouse button to crop plot outside the polygon.");
-            gPoints viewCoordinateSystem = activeDocument.ActionUtility.getUserPerigramViewCS(true, true);
+            System.Windows.MessageBox.Show(this, "Use left mouse button to select vertexes of a polygon.  After the last vertex is selected, click the right mouse button to crop plot outside the polygon.");
+            gPoints polygon = activeDocument.ActionUtility.getUserPerigramViewCS(true, true);
             activeDocument.Prompt(null);
-            vdSelection.Select(RenderSelect.SelectingMode.CPerigram, viewCoordinateSystem);
+            vdSelection.Select(RenderSelect.SelectingMode.CPerigram, polygon);
             if (vdSelection.Count > 0)
             {
                 // Everything is erased first, and then the figures inside the polygon are
@@ -516,7 +509,7 @@ namespace Anaqsim
                 activeDocument.Redraw(true);
             }
             else
-                System.Windows.MessageBox.Show((System.Windows.Window)this, "Nothing within selected polygon, nothing deleted.");
+                System.Windows.MessageBox.Show(this, "Nothing within selected polygon, nothing deleted.");
         }
 
         private void menuTransientQSpecMultiWellQsCsv_Click(object sender, RoutedEventArgs e)
@@ -575,8 +568,8 @@ namespace Anaqsim
 
         void Doc_OnBeforeModifyObject(object sender, string propertyname, object newvalue, ref bool cancel)
         {
-            string str1;
-            string str2 = "";
+            string coords;
+            string label = "";
             // A moved or edited polyline writes its new vertices into the matching input table
             // before the change is applied.
             if (sender is vdPolyline && propertyname == "VertexList")
@@ -589,7 +582,7 @@ namespace Anaqsim
                 if (!(sender is vdInsert) || !(propertyname == "InsertionPoint"))
                     return;
                 gPoint gPoint = (gPoint)newvalue;
-                str1 = gPoint.x.ToString((IFormatProvider)CultureInfo.InvariantCulture) + ", " + gPoint.y.ToString((IFormatProvider)CultureInfo.InvariantCulture);
+                coords = gPoint.x.ToString(CultureInfo.InvariantCulture) + ", " + gPoint.y.ToString(CultureInfo.InvariantCulture);
                 vdInsert vdInsert = sender as vdInsert;
                 System.Data.DataTable dataTable = this.program.dtWellQspec;
                 // The tooltip is read as a type phrase followed by the label, and each Substring
@@ -597,56 +590,56 @@ namespace Anaqsim
                 // comes first so that each tooltip maps to its own table.
                 if (vdInsert.ToolTip.Contains("Discharge-specified multi-domain well"))
                 {
-                    str2 = vdInsert.ToolTip.Substring(38);
+                    label = vdInsert.ToolTip.Substring(38);
                     dataTable = this.program.dtWellQspecMulti;
                 }
                 else if (vdInsert.ToolTip.Contains("Discharge-specified well"))
                 {
-                    str2 = vdInsert.ToolTip.Substring(25);
+                    label = vdInsert.ToolTip.Substring(25);
                     dataTable = this.program.dtWellQspec;
                 }
                 else if (vdInsert.ToolTip.Contains("Head-specified well"))
                 {
-                    str2 = vdInsert.ToolTip.Substring(20);
+                    label = vdInsert.ToolTip.Substring(20);
                     dataTable = this.program.dtWellHspec;
                 }
                 else if (vdInsert.ToolTip.Contains("Hydrograph Point: "))
                 {
-                    str2 = vdInsert.ToolTip.Substring(18);
+                    label = vdInsert.ToolTip.Substring(18);
                     dataTable = this.program.dtHydrographs;
                 }
                 // Inserts with any other tooltip are not written back.
-                if (str2 == "")
+                if (label == "")
                     return;
                 // Every row whose Label matches is updated, not just the first one.
                 foreach (System.Data.DataRow row in dataTable.Rows)
                 {
-                    if (Convert.ToString(row.ItemArray[dataTable.Columns.IndexOf("Label")]) == str2)
-                        row["X,Y"] = (object)str1;
+                    if (Convert.ToString(row.ItemArray[dataTable.Columns.IndexOf("Label")]) == label)
+                        row["X,Y"] = coords;
                 }
             }
         }
 
         private void UpdateLineBoundaryCoordinates(vdPolyline vdpl, Vertexes newvert)
         {
-            string str1 = "";
+            string coords = "";
             string name = "";
             int length = newvert.Count;
-            double[] numArray1 = new double[length];
-            double[] numArray2 = new double[length];
+            double[] xs = new double[length];
+            double[] ys = new double[length];
             int index1 = 0;
             foreach (Vertex vertex in newvert)
             {
-                numArray1[index1] = vertex.x;
-                numArray2[index1] = vertex.y;
+                xs[index1] = vertex.x;
+                ys[index1] = vertex.y;
                 ++index1;
             }
-            for (int index2 = 0; index2 < numArray1.Length; ++index2)
+            for (int index2 = 0; index2 < xs.Length; ++index2)
             {
                 // A vertex is dropped when it repeats the one before it. For example,
                 // (1,1),(1,1),(2,3) is written as two lines.
-                if (index2 <= 0 || numArray1[index2] != numArray1[index2 - 1] || numArray2[index2] != numArray2[index2 - 1])
-                    str1 = str1 + numArray1[index2].ToString((IFormatProvider)CultureInfo.InvariantCulture) + ", " + numArray2[index2].ToString((IFormatProvider)CultureInfo.InvariantCulture) + Environment.NewLine;
+                if (index2 <= 0 || xs[index2] != xs[index2 - 1] || ys[index2] != ys[index2 - 1])
+                    coords = coords + xs[index2].ToString(CultureInfo.InvariantCulture) + ", " + ys[index2].ToString(CultureInfo.InvariantCulture) + Environment.NewLine;
             }
             System.Data.DataTable dataTable = this.program.dtLineHspec;
             if (vdpl.ToolTip.StartsWith("Head-specified:"))
@@ -705,7 +698,7 @@ namespace Anaqsim
                 dataTable = this.program.dtLineConditionsTransient;
             }
             else if (vdpl.ToolTip.StartsWith("Graph Conditions Along a Line"))
-                WindowLineCheck.Coords = str1;
+                WindowLineCheck.Coords = coords;
             else if (vdpl.ToolTip.StartsWith("Vertical Leakage Polygon: "))
             {
                 name = vdpl.ToolTip.Substring(26);
@@ -719,7 +712,7 @@ namespace Anaqsim
                 // Only the first row with a matching Label receives the new coordinates.
                 if (Convert.ToString(row.ItemArray[dataTable.Columns.IndexOf("Label")]) == name)
                 {
-                    row["Coordinates"] = (object)str1;
+                    row["Coordinates"] = coords;
                     return;
                 }
             }

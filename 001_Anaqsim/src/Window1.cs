@@ -361,8 +361,8 @@ namespace Anaqsim
         }
         private void BaseControl_vdKeyDown(System.Windows.Forms.KeyEventArgs e, ref bool cancel)
         {
-            // Key value 13 is Enter; an empty command string is posted to the active document.
-            if (e.KeyValue == 13)
+            // Enter posts an empty command string to the active document.
+            if (e.KeyCode == Keys.Enter)
             {
                 vdScrollableControl1.BaseControl.ActiveDocument.PostCommandActionString(vdScrollableControl1.BaseControl, "");
             }

@@ -58,56 +58,56 @@ namespace Anaqsim
             chart.Palette = ChartColorPalette.BrightPastel;
 
             System.Windows.Forms.DataVisualization.Charting.Series[] S = new System.Windows.Forms.DataVisualization.Charting.Series[CSeries.Count];
-            int zz = 0;
+            int iSeries = 0;
             foreach (ChartSeries ThisSeries in CSeries)
             {
-                S[zz] = new System.Windows.Forms.DataVisualization.Charting.Series();
+                S[iSeries] = new System.Windows.Forms.DataVisualization.Charting.Series();
                 // Renew ChartType after each Series is created
-                if (ThisSeries.Kind == "Point") S[zz].ChartType = SeriesChartType.Point;
-                else S[zz].ChartType = SeriesChartType.Line;
+                if (ThisSeries.Kind == "Point") S[iSeries].ChartType = SeriesChartType.Point;
+                else S[iSeries].ChartType = SeriesChartType.Line;
 
                 // The label-specific styling below overrides the Kind-based chart type and
                 // replaces palette colours for known series.
-                S[zz].Name = ThisSeries.Label;
-                S[zz].ToolTip = ThisSeries.Label;
-                S[zz].IsValueShownAsLabel = false;
-                S[zz].MarkerSize = 3;
+                S[iSeries].Name = ThisSeries.Label;
+                S[iSeries].ToolTip = ThisSeries.Label;
+                S[iSeries].IsValueShownAsLabel = false;
+                S[iSeries].MarkerSize = 3;
                 if (ThisSeries.Label == "Domain Boundaries")
                 {
-                    S[zz].Color = System.Drawing.Color.Gray;
-                    S[zz].ChartType = SeriesChartType.Point;
+                    S[iSeries].Color = System.Drawing.Color.Gray;
+                    S[iSeries].ChartType = SeriesChartType.Point;
                 }
                 else if (ThisSeries.Label == "Interface (Dupuit)")
                 {
-                    S[zz].Color = System.Drawing.Color.SeaGreen;
-                    S[zz].ChartType = SeriesChartType.Point;
+                    S[iSeries].Color = System.Drawing.Color.SeaGreen;
+                    S[iSeries].ChartType = SeriesChartType.Point;
                 }
                 else if (ThisSeries.Label == "Interface (non Dupuit)")
                 {
-                    S[zz].Color = System.Drawing.Color.LawnGreen;
-                    S[zz].ChartType = SeriesChartType.Point;
+                    S[iSeries].Color = System.Drawing.Color.LawnGreen;
+                    S[iSeries].ChartType = SeriesChartType.Point;
                 }
                 else if (ThisSeries.Label.StartsWith("Pathlines("))
                 {
-                    S[zz].Color = System.Drawing.Color.Red;
-                    S[zz].ChartType = SeriesChartType.Line;
-                    if (ThisSeries.Label == "Pathlines(0)") S[zz].LegendText = "Pathline";
-                    else S[zz].IsVisibleInLegend = false;
+                    S[iSeries].Color = System.Drawing.Color.Red;
+                    S[iSeries].ChartType = SeriesChartType.Line;
+                    if (ThisSeries.Label == "Pathlines(0)") S[iSeries].LegendText = "Pathline";
+                    else S[iSeries].IsVisibleInLegend = false;
                 }
                 else if (ThisSeries.Label == "Pathline Markers")
                 {
-                    S[zz].Color = System.Drawing.Color.Red;
-                    S[zz].ChartType = SeriesChartType.Point;
-                    S[zz].LegendText = "Pathline Time Marker";
+                    S[iSeries].Color = System.Drawing.Color.Red;
+                    S[iSeries].ChartType = SeriesChartType.Point;
+                    S[iSeries].LegendText = "Pathline Time Marker";
                 }
-                else if (ThisSeries.Label == "Specified") S[zz].Color = System.Drawing.Color.Red;
+                else if (ThisSeries.Label == "Specified") S[iSeries].Color = System.Drawing.Color.Red;
 
                 // Each XY entry is read as x at index 0 and y at index 1; further values are
                 // ignored.
-                foreach (double[] thisXY in ThisSeries.XY) S[zz].Points.AddXY(thisXY[0], thisXY[1]);
-                S[zz].ChartArea = "thisChart";
-                chart.Series.Add(S[zz]);
-                zz++;
+                foreach (double[] thisXY in ThisSeries.XY) S[iSeries].Points.AddXY(thisXY[0], thisXY[1]);
+                S[iSeries].ChartArea = "thisChart";
+                chart.Series.Add(S[iSeries]);
+                iSeries++;
             }
             // If the x axis is time or distance, start it at zero
             if (axisLabels[0].StartsWith("Time") || axisLabels[0].StartsWith("Distance"))
@@ -123,13 +123,13 @@ namespace Anaqsim
         /// </summary>
         private void menuSaveChartData_Click(object sender, RoutedEventArgs e)
         {
-            SaveFileDialog openFD = new SaveFileDialog();
-            openFD.Filter = "tab-delimited text file|*.txt";
-            openFD.Title = "Save Chart Data to File";
-            openFD.CheckFileExists = false;
-            openFD.OverwritePrompt = true;
-            openFD.ShowDialog();
-            if (openFD.FileName == "") return;
+            SaveFileDialog saveFD = new SaveFileDialog();
+            saveFD.Filter = "tab-delimited text file|*.txt";
+            saveFD.Title = "Save Chart Data to File";
+            saveFD.CheckFileExists = false;
+            saveFD.OverwritePrompt = true;
+            saveFD.ShowDialog();
+            if (saveFD.FileName == "") return;
 
             string result = Title + "\n\n";
             int maxDataPoints = 0;
@@ -155,7 +155,7 @@ namespace Anaqsim
                     else result += "\t\t";
                 }
             }
-            File.WriteAllText(openFD.FileName, result);
+            File.WriteAllText(saveFD.FileName, result);
             return;
         }
 
@@ -164,25 +164,25 @@ namespace Anaqsim
         /// </summary>
         private void menuSaveChartImage_Click(object sender, RoutedEventArgs e)
         {
-            SaveFileDialog openFD = new SaveFileDialog();
-            openFD.Filter = "portable network graphics|*.png|Jpeg|*.jpg|bitmap|*.bmp";
-            openFD.Title = "Save Chart Image to File";
-            openFD.CheckFileExists = false;
-            openFD.OverwritePrompt = true;
-            openFD.ShowDialog();
-            if (openFD.FileName == "") return;
+            SaveFileDialog saveFD = new SaveFileDialog();
+            saveFD.Filter = "portable network graphics|*.png|Jpeg|*.jpg|bitmap|*.bmp";
+            saveFD.Title = "Save Chart Image to File";
+            saveFD.CheckFileExists = false;
+            saveFD.OverwritePrompt = true;
+            saveFD.ShowDialog();
+            if (saveFD.FileName == "") return;
 
             // FilterIndex is indexed from 1, not 0
-            switch (openFD.FilterIndex)
+            switch (saveFD.FilterIndex)
             {
                 case 1:
-                    chart.SaveImage(openFD.FileName, ChartImageFormat.Png);
+                    chart.SaveImage(saveFD.FileName, ChartImageFormat.Png);
                     break;
                 case 2:
-                    chart.SaveImage(openFD.FileName, ChartImageFormat.Jpeg);
+                    chart.SaveImage(saveFD.FileName, ChartImageFormat.Jpeg);
                     break;
                 case 3:
-                    chart.SaveImage(openFD.FileName, ChartImageFormat.Bmp);
+                    chart.SaveImage(saveFD.FileName, ChartImageFormat.Bmp);
                     break;
                 default:
                     break;
@@ -225,8 +225,8 @@ namespace Anaqsim
                 chart.ChartAreas["thisChart"].AxisX.MinorGrid.Interval = 1;
             }
             // Unchecking turns both the minor grid and the log scale off.
-            chart.ChartAreas["thisChart"].AxisX.MinorGrid.Enabled = (bool)menuXAxisLog.IsChecked;
-            chart.ChartAreas["thisChart"].AxisX.IsLogarithmic = (bool)menuXAxisLog.IsChecked;
+            chart.ChartAreas["thisChart"].AxisX.MinorGrid.Enabled = menuXAxisLog.IsChecked;
+            chart.ChartAreas["thisChart"].AxisX.IsLogarithmic = menuXAxisLog.IsChecked;
         }
 
         /// <summary>
@@ -256,8 +256,8 @@ namespace Anaqsim
                 }
                 chart.ChartAreas["thisChart"].AxisY.MinorGrid.Interval = 1;
             }
-            chart.ChartAreas["thisChart"].AxisY.MinorGrid.Enabled = (bool)menuYAxisLog.IsChecked;
-            chart.ChartAreas["thisChart"].AxisY.IsLogarithmic = (bool)menuYAxisLog.IsChecked;
+            chart.ChartAreas["thisChart"].AxisY.MinorGrid.Enabled = menuYAxisLog.IsChecked;
+            chart.ChartAreas["thisChart"].AxisY.IsLogarithmic = menuYAxisLog.IsChecked;
         }
 
         /// <summary>
@@ -300,8 +300,7 @@ namespace Anaqsim
         }
 
         /// <summary>
-        /// Y counterpart of the X limits handler, with the same input format and rule; the local
-        /// variables keep their x names.
+        /// Y counterpart of the X limits handler, with the same input format and rule.
         /// </summary>
         private void menuYAxisLimits_Click(object sender, RoutedEventArgs e)
         {
@@ -312,18 +311,18 @@ namespace Anaqsim
             {
                 //did the user enter 3 valid limits?
                 string[] values = thisWindow.TextBox1.Text.Split(Constant.Comma);
-                double xMin = Convert.ToDouble(values[0], CultureInfo.InvariantCulture);
-                double xMax = Convert.ToDouble(values[1], CultureInfo.InvariantCulture);
-                double xIncr = Convert.ToDouble(values[2], CultureInfo.InvariantCulture);
-                if (xMin >= xMax || xIncr <= (xMax - xMin) / 20.0)
+                double yMin = Convert.ToDouble(values[0], CultureInfo.InvariantCulture);
+                double yMax = Convert.ToDouble(values[1], CultureInfo.InvariantCulture);
+                double yIncr = Convert.ToDouble(values[2], CultureInfo.InvariantCulture);
+                if (yMin >= yMax || yIncr <= (yMax - yMin) / 20.0)
                 {
                     throw new System.SystemException();
                 }
-                chart.ChartAreas["thisChart"].AxisY.Minimum = xMin;
-                chart.ChartAreas["thisChart"].AxisY.Maximum = xMax;
+                chart.ChartAreas["thisChart"].AxisY.Minimum = yMin;
+                chart.ChartAreas["thisChart"].AxisY.Maximum = yMax;
                 chart.ChartAreas["thisChart"].AxisY.IntervalAutoMode = IntervalAutoMode.VariableCount;
-                chart.ChartAreas["thisChart"].AxisY.Interval = xIncr;
-                chart.ChartAreas["thisChart"].AxisY.MajorGrid.Interval = xIncr;
+                chart.ChartAreas["thisChart"].AxisY.Interval = yIncr;
+                chart.ChartAreas["thisChart"].AxisY.MajorGrid.Interval = yIncr;
             }
             catch
             {

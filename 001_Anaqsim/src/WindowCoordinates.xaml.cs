@@ -101,7 +101,7 @@ namespace Anaqsim
                         // Make sure it's not a duplicate lastx and lasty
                         if (counter > 0 && x == lastx && y == lasty)
                         {
-                            errortext = errortext = "Error in coordinate data; duplicate coordinates detected. Please check and correct.";
+                            errortext = "Error in coordinate data; duplicate coordinates detected. Please check and correct.";
                             throw new System.SystemException();
                         }
                         // Only the previous row is kept for comparison, so "0,0 / 1,1 / 0,0" is

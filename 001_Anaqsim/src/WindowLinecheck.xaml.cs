@@ -160,13 +160,13 @@ namespace Anaqsim
                 List<ChartSeries> data = new List<ChartSeries>();
 
                 int iinterface_Dupuit = 0, iinterface_nonDupuit = 0, ibound = 0, ipathline = 0, iarrow = 0;
-                string[] yamxislabel = new string[] { "Distance along line", "" };
+                string[] axisLabels = new string[] { "Distance along line", "" };
                 // Series order per level is fixed here and must match the idata stepping in the
                 // sampling loop. For example, extraction and leakage add two series per level, so
                 // idata advances by 2.
                 if (radioButtonExtraction.IsChecked == true)
                 {
-                    yamxislabel[1] = "Extraction [L/T]";
+                    axisLabels[1] = "Extraction [L/T]";
                     foreach (int level in selectedLevels)
                     {
                         data.Add(new ChartSeries(("Modeled Extraction, level " + level.ToString(CultureInfo.InvariantCulture))));
@@ -175,7 +175,7 @@ namespace Anaqsim
                 }
                 else if (radioButtonVerticalLeakage.IsChecked == true)
                 {
-                    yamxislabel[1] = "Leakage [L/T]";
+                    axisLabels[1] = "Leakage [L/T]";
                     foreach (int level in selectedLevels)
                     {
                         data.Add(new ChartSeries(("Leakage out top, level " + level.ToString(CultureInfo.InvariantCulture))));
@@ -184,7 +184,7 @@ namespace Anaqsim
                 }
                 else if (radioButtonStorageFlux.IsChecked == true)
                 {
-                    yamxislabel[1] = "Discharge per area [L/T]";
+                    axisLabels[1] = "Discharge per area [L/T]";
                     foreach (int level in selectedLevels)
                     {
                         data.Add(new ChartSeries(("Flux into storage, level " + level.ToString(CultureInfo.InvariantCulture))));
@@ -192,7 +192,7 @@ namespace Anaqsim
                 }
                 else if (radioButtonQn.IsChecked == true)
                 {
-                    yamxislabel[1] = "Discharge normal to line [L^2/T]";
+                    axisLabels[1] = "Discharge normal to line [L^2/T]";
                     foreach (int level in selectedLevels)
                     {
                         data.Add(new ChartSeries(("Normal Discharge, level " + level.ToString(CultureInfo.InvariantCulture))));
@@ -200,7 +200,7 @@ namespace Anaqsim
                 }
                 else if (radioButtonQt.IsChecked == true)
                 {
-                    yamxislabel[1] = "Discharge tangent to line [L^2/T]";
+                    axisLabels[1] = "Discharge tangent to line [L^2/T]";
                     foreach (int level in selectedLevels)
                     {
                         data.Add(new ChartSeries(("Tangent Discharge, level " + level.ToString(CultureInfo.InvariantCulture))));
@@ -208,7 +208,7 @@ namespace Anaqsim
                 }
                 else if (radioButtonProfile.IsChecked == true)
                 {
-                    yamxislabel[1] = "Elevation [L]";
+                    axisLabels[1] = "Elevation [L]";
                     if (checkBoxHead.IsChecked == true)
                     {
                         foreach (int level in selectedLevels)
@@ -345,7 +345,7 @@ namespace Anaqsim
                     }
                     if (radioButtonProfile.IsChecked == true)
                     {
-                        yamxislabel[1] = "Elevation [L]";
+                        axisLabels[1] = "Elevation [L]";
                         foreach (int level in selectedLevels)
                         {
                             iskip = Model.It.InsideDomain(z.Real, z.Imag, level);
@@ -412,7 +412,7 @@ namespace Anaqsim
                 string time;
                 if (Model.It.Steady) time = " at steady state";
                 else time = " at time = " + Constant.SingleString(Model.It.Times[selectedTimeIndex + 1]);
-                WindowChart chartNew = new WindowChart(data, yamxislabel, "Conditions from " + c[0] + " to " + c[1] + time);
+                WindowChart chartNew = new WindowChart(data, axisLabels, "Conditions from " + c[0] + " to " + c[1] + time);
                 if (chartNew is null) throw new SystemException();
                 // The chart is shown after this window closes. The later Close() then runs on a
                 // window that is already closed.
