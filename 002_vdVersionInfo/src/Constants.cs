@@ -27,7 +27,7 @@ namespace vdVersionInfo
         internal const string build = Constants.Minor;
 
       //--------------------  COM PART ------------
-      //these constants bieng used for the dynamic library registration
+      //these constants being used for the dynamic library registration
       internal const string VDFRAMECONTROL_WRAPPER = "_vdFrameComWrapper" + " (" + "10" + ".x)";
       /// <summary>
       /// Each wrapper name carries a fixed "10" in its "(10.x)" suffix, which does not follow
