@@ -16,15 +16,11 @@ namespace vdVersionInfo
 
         private const string RevisionBuild = "0";
 
-        /// <summary>
-        /// Must stay equal to Major.Minor.RevisionMajor.RevisionBuild joined with dots; the parts
-        /// are not combined automatically, so change both together.
-        /// </summary>
-        internal const string Standard = "11.2.20.0";
+        internal const string Standard = Major + "." + Minor + "." + RevisionMajor + "." + RevisionBuild;
 
-        internal const string Converter4 = "4.2.20.0";
+        internal const string Converter4 = "4." + Minor + "." + RevisionMajor + "." + RevisionBuild;
 
-        internal const string build = "2";
+        internal const string build = Minor;
 
         internal const string VDFRAMECONTROL_WRAPPER = "_vdFrameComWrapper (10.x)";
 
