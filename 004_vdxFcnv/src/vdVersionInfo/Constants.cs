@@ -13,7 +13,7 @@ namespace vdVersionInfo {
         const string RevisionBuild = "0";
         internal const String Standard = Major + "." + Minor + "." + RevisionMajor + "." + RevisionBuild;
         internal const String Converter4 = "4." + Minor + "." + RevisionMajor + "." + RevisionBuild;
-        internal const String build = "2";
+        internal const String build = Minor;
 
         #region custom
 

@@ -953,7 +953,7 @@ namespace vdxFcnv
                 if (image.Image == null || !image.IsValid())
                     return IntPtr.Zero;
 
-                Image img = (object)image.Image as Image;
+                Image img = image.Image as Image;
                 if (img == null)
                     return IntPtr.Zero;
 

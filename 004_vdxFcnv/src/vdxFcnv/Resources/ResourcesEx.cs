@@ -10,12 +10,12 @@ namespace vdxFcnv.Resources
         /// Resource lookup expects this namespace prefix with no trailing backslash and no
         /// extension.
         /// </summary>
-        const string ResorcePath = "vdxFcnv.Resources"; //must end without \ and no extension
+        const string ResourcePath = "vdxFcnv.Resources"; //must end without \ and no extension
         /// <summary>
         /// Loaded once when the class is first touched; the bytes come from the embedded acad.ctb
-        /// under ResorcePath.
+        /// under ResourcePath.
         /// </summary>
-        public static byte[] acad_ctb = vdResourceManager.GetResourceBytes(typeof(ResourcesEx), "acad.ctb", ResorcePath, "", false);
+        public static byte[] acad_ctb = vdResourceManager.GetResourceBytes(typeof(ResourcesEx), "acad.ctb", ResourcePath, "", false);
         #endregion
 
         }
